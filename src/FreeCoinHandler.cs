@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using cookiestar.interfaces;
 using cookiestar.models;
 using cookiestar;
 /// <summary>

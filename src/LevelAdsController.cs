@@ -27,7 +27,7 @@ public class LevelAdsController : MonoBehaviour {
     void Update ()
     {
         // Back key closes the popup only while no free-coin flow is active.
-        if(Input.GetKeyDown(KeyCode.Escape) && FreeCoinHandler.state == FreeCoinHandler.State.NONE && isPopupLevelAds)
+        if(Input.GetKeyDown(KeyCode.Escape) && FreeCoinHandler.state == FreeCoinHandler.FreeCoinState.NOTHING && isPopupLevelAds)
         {
             Invoke("CloseLevelAds", 0.1f);
         }

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using cookiestar.controllers;
-using cookiestar.loaders;
 
 /// <summary>
 /// Level map tile. Child 0 holds the tile artwork, child 1 is hidden when locked, children 2 to 4

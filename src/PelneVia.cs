@@ -264,7 +264,7 @@ public class PelneVia : MonoBehaviour
             Parse parse = new Parse();
             Debug.Log(www.text);
             string url = string.Empty;
-            InstallApp = parse.GetInstallApp(www.text, out rewardInfo, out url);
+            InstallApp = parse.GetInstallApp(www.text, ref rewardInfo, ref url);
             // One empty slot per install item, so IconInstallAppList lines up index for index with
             // InstallApp.
             for (int j = 0; j < InstallApp.Count; j++)
