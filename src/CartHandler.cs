@@ -34,6 +34,8 @@ public class CartHandler : MonoBehaviour
 
     void Start()
     {
+        textObjectShopBtn = Common.GetChildGameObjectByName(shopBtn, nameOfTextObject);
+        coinTxt = textObjectShopBtn.GetComponent<Text>();
         UpdateItemInCart(true);
     }
     

@@ -79,7 +79,7 @@ public class ChallengeHandler : MonoBehaviour
 			if (GamePlayController.isPlay)
 			{
 				playTime -= Time.deltaTime;
-				timerProgress.fillAmount -= (1/InitGamePlay.levelConf.time) * Time.deltaTime;
+				timerProgress.fillAmount -= (1.0f/InitGamePlay.levelConf.time) * Time.deltaTime;
 			}
 		}
 		else

@@ -47,6 +47,10 @@ public class ExplodedHandler : MonoBehaviour {
             {
                 // Time and score-boost pieces also earn the normal score before their bonus.
                 ScoreHandler.scoreHandler.BonusScore(item, normalScore);
+                if (cookiestar.Common.GetChildGameObjectByName(obj, "coin") != null)
+                {
+                    cartController.BonusCoin(obj);
+                }
 
                 obj.GetComponent<Renderer>().enabled = false;
                 if (item.GetItemType().Equals(Cookie.time))

@@ -92,6 +92,9 @@ public class InitGamePlay : MonoBehaviour
 
     //CookieStar Prefab
     public GameObject cookieStarPrefab;
+    //Animal and gift prefabs
+    public GameObject[] animalPrefabs;
+    public GameObject giftPrefab;
     //Score prefab
     public GameObject scorePrefab;
 
@@ -725,7 +728,24 @@ public class InitGamePlay : MonoBehaviour
                 }
                 return GetFromPool();
             }
-            // Challenge and Action get no refill item from here.
+            else if (GAME_MODE.Equals(CHALLENGE) || GAME_MODE.Equals(ACTION))
+            {
+                // Like the cookie star, one animal (Challenge) or one gift (Action) is kept on
+                // the board.
+                if (!HasItemOnBoard(GAME_MODE.Equals(CHALLENGE) ? Cookie.animal : Cookie.gift))
+                {
+                    countItemToCreateSpecial -= 1;
+                    return GAME_MODE.Equals(CHALLENGE)
+                        ? CloneItem(animalPrefabs[UnityEngine.Random.Range(0, levelConf.typeCakeNumber)], eVector)
+                        : CloneItem(giftPrefab, eVector);
+                }
+                if (!GamePlayController.isWin && countItemToCreateSpecial % numberToCreateSpecial == 0)
+                {
+                    countItemToCreateSpecial = 0;
+                    return CreateSpecialItem();
+                }
+                return GetFromPool();
+            }
             return null;
         }
         catch (Exception e)
@@ -734,6 +754,18 @@ public class InitGamePlay : MonoBehaviour
             Debug.Log(e.Message);
             return null;
         }
+    }
+
+    private bool HasItemOnBoard(string type)
+    {
+        foreach (Cookie item in ItemEventHandler.itemMatrix)
+        {
+            if (item.GetItemType().Equals(type))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private GameObject GetFromPool()

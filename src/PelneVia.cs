@@ -84,6 +84,7 @@ public class PelneVia : MonoBehaviour
         StartCoroutine(GetFullScreen());
         StartCoroutine(GetMoreApp());
         StartCoroutine(GetFreeCoin());
+        StartCoroutine(GetRateUrl());
         InitAdmob();
         VideoAds.InitVungle();
         // Analytics failures are swallowed so they can't stop startup.
