@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,7 +15,7 @@ public class MenuController : MonoBehaviour {
 	/// Static, so returning to Home later in the same run does not count as a new start.
 	/// </summary>
 	private static bool startupStatusWritten;
-	private bool moreAppFilled;
+	private List<MoreVo> moreAppShown;
 
 	void Start () {
 		if (!startupStatusWritten) {
@@ -27,8 +28,8 @@ public class MenuController : MonoBehaviour {
 	/// The list request is asynchronous, so this waits until it has arrived.
 	/// </summary>
 	void Update () {
-		if (!moreAppFilled && PelneVia.pelneVia.MoreApp != null) {
-			moreAppFilled = true;
+		if (PelneVia.pelneVia.MoreApp != null && PelneVia.pelneVia.MoreApp != moreAppShown) {
+			moreAppShown = PelneVia.pelneVia.MoreApp;
 			foreach (MoreVo moreVo in PelneVia.pelneVia.MoreApp) {
 				GameObject obj = (GameObject)Instantiate (itemPrefab);
 				obj.transform.SetParent (moreAppContent, false);
