@@ -36,13 +36,16 @@ public class CameraMovement : MonoBehaviour {
 	}
 
 	void Update () {
-		Vector2 point = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		if (Input.GetMouseButtonDown (0)) {
-			pressPoint = point;
+			pressPoint = MouseWorldPoint ();
 		}
-		if (setstate && Vector2.Distance (pressPoint, point) > dragDistance) {
+		if (setstate && Vector2.Distance (pressPoint, MouseWorldPoint ()) > dragDistance) {
 			movement = true;
 		}
+	}
+
+	private static Vector2 MouseWorldPoint () {
+		return Camera.main.ScreenToWorldPoint (Input.mousePosition);
 	}
 
 	public static string GetGameMode () {
