@@ -2,9 +2,10 @@
 // orthographic camera mapping screen pixels to world units), 2D box colliders and Physics2D point
 // raycasts, renderers and sprites (nothing is drawn), Animator (its bools), Texture2D (LoadImage
 // reads a PNG's size), AudioSource (logs what plays), WWW/WWWForm (real HTTP through HttpClient,
-// which honours the standard http_proxy setting).
+// which honours the standard http_proxy setting, or Engine.Proxy when set).
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -188,7 +189,8 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		static HttpClient client;
+		static string clientProxy;
 		readonly Task request;
 		byte[] data = new byte[0];
 		string failure;
@@ -203,6 +205,14 @@ namespace UnityEngine
 				failure = "empty URL";
 				request = Task.CompletedTask;
 				return;
+			}
+			if (client == null || clientProxy != Engine.Proxy)
+			{
+				clientProxy = Engine.Proxy;
+				HttpClientHandler handler = new HttpClientHandler();
+				if (!string.IsNullOrEmpty(clientProxy))
+					handler.Proxy = new WebProxy(clientProxy);
+				client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
 			}
 			request = Fetch(url, form);
 		}

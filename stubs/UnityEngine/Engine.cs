@@ -59,6 +59,8 @@ namespace UnityEngine
 		public static readonly List<string> OpenedUrls = new List<string>();
 		/// <summary>Drives Application.internetReachability.</summary>
 		public static bool Online = true;
+		/// <summary>The HTTP proxy WWW goes through, "http://host:port" (null: the environment's http_proxy); applies from the next request.</summary>
+		public static string Proxy;
 		/// <summary>The game's Resources folder; by default Resources beside the program.</summary>
 		public static string ResourcesPath;
 
@@ -145,6 +147,7 @@ namespace UnityEngine
 			Exceptions.Clear();
 			OpenedUrls.Clear();
 			Online = true;
+			Proxy = null;
 			PlayerPrefsPath = null;
 			Application.loadedLevelName = null;
 		}
