@@ -78,6 +78,8 @@ public class ItemEventHandler : MonoBehaviour {
 		hasZiczac = false;
 		filling = false;
 		fireMagic = false;
+		explodeBoomQueue = 0;
+		reseting = false;
 		fillItemMatrix = FILL_IEM_MATRIX_DISABLE;
 	}
 
