@@ -183,39 +183,14 @@ public static class GamePlayScene
 		cartHandler.popcornTxt = Txt("cartPopcornTxt", cart.transform, -150f, 0f, "0");
 		cartHandler.cookieTxt = Txt("cartCookieTxt", cart.transform, -50f, 0f, "0");
 
-		// The shop set: its dialogs, their handlers and what they read (the buttons are the shop's own).
-		GameObject shopDlg = Make.Dialog("shopDlg", canvas);
-		ShopController shop = shopDlg.AddComponent<ShopController>();
-		shop.group1 = Ui("group1", shopDlg.transform, 0f, 0f);
-		shop.group2 = Ui("group2", shopDlg.transform, 0f, -300f);
-		shop.coinTxtObject = Ui("coinTxtObject", shopDlg.transform, 0f, 300f);
-		shop.coinTxt = Txt("shopCoinTxt", shop.coinTxtObject.transform, 0f, 0f);
-		shop.spiderInCart = Ui("spiderInCart", shopDlg.transform, -200f, 200f);
-		shop.popcornInCart = Ui("popcornInCart", shopDlg.transform, 0f, 200f);
-		shop.cookieInCart = Ui("cookieInCart", shopDlg.transform, 200f, 200f);
-		shop.spiderTxt = Txt("shopSpiderTxt", shop.spiderInCart.transform, 0f, -40f);
-		shop.popcornTxt = Txt("shopPopcornTxt", shop.popcornInCart.transform, 0f, -40f);
-		shop.cookieTxt = Txt("shopCookieTxt", shop.cookieInCart.transform, 0f, -40f);
-		shop.spiderInShop = Img("spiderInShop", shop.group1.transform, -200f, 0f).gameObject;
-		shop.popcornInShop = Img("popcornInShop", shop.group1.transform, 0f, 0f).gameObject;
-		shop.cookieInShop = Img("cookieInShop", shop.group1.transform, 200f, 0f).gameObject;
-		shop.buySpiderBtn = Ui("buySpiderBtn", shop.group1.transform, -200f, -80f);
-		shop.buyPopcornBtn = Ui("buyPopcornBtn", shop.group1.transform, 0f, -80f);
-		shop.buyCookieBtn = Ui("buyCookieBtn", shop.group1.transform, 200f, -80f);
-		shop.freeCoinHandler = freeCoin;
-		GameObject getFreeCoinDlg = Make.Dialog("getFreeCoinDlg", canvas);
-		cartController.watchVideo = Ui("watchVideo", Ui("watchVideoGroup", getFreeCoinDlg.transform).transform);
-		freeCoin.shopController = shop;
+		// The shop set (ShopSet, shared with the map); the cart's shop button opens the shop
+		// through FreeCoinHandler's state machine.
+		ShopController shop = ShopSet.Build(canvas, prefabs, freeCoin, cartController);
 		freeCoin.cartHandler = cartHandler;
-		freeCoin.cartController = cartController;
-		freeCoin.shopDlg = shopDlg;
-		freeCoin.getFreeCoinDlg = getFreeCoinDlg;
-		freeCoin.getCoinDlg = Make.Dialog("getCoinDlg", canvas);
-		freeCoin.notEnoughCoinDlg = Make.Dialog("notEnoughCoinDlg", canvas);
-		freeCoin.congraDlg = Make.Dialog("congraDlg", canvas);
 		freeCoin.cartGameObject = cart;
 		cartHandler.shopController = shop;
-		cartHandler.shopDlg = shopDlg;
+		cartHandler.shopDlg = shop.gameObject;
+		cartHandler.shopBtn.AddComponent<Button>().onClick.AddListener(freeCoin.PopupShop);
 
 		// Game dialogs, each button named after its dialog and what it does.
 		game.cartController = cartController;
@@ -419,8 +394,6 @@ public static class GamePlayScene
 		game.chefWinPrefab = Effect("chefWinPrefab");
 		game.chefFailPrefab = Effect("chefFailPrefab");
 		cartHandler.coinPrefab = Effect("coinPrefab");
-		shop.payCoinPrefab = Make.Obj("payCoinPrefab", prefabs);
-		shop.payCoinPrefab.AddComponent<Text>();
 		puzzle.targetPrefabs = new GameObject[colours];
 		for (int i = 0; i < colours; i++)
 		{

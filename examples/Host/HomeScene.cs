@@ -1,7 +1,12 @@
 // The host's part: the "Home" scene as Unity would load it, with the persistent ads and sound
 // object (PelneVia keeps the first one across scene loads), the menu and a button per game mode.
+// The ad SDK stand-ins have no server; two optional environment settings drive them:
+// NATIVE_AD="title|call to action|icon URL|cover URL" is the native ad Audience Network serves
+// (none by default), AD_NO_FILL="admob,facebook" names the networks whose loads fail.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
+using AudienceNetwork;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +41,20 @@ public static class HomeScene
 		MusicController music = ads.AddComponent<MusicController>();
 		music.audioSource = ads.AddComponent<AudioSource>();
 		SetClips(music);
+
+		string[] native = (Environment.GetEnvironmentVariable("NATIVE_AD") ?? "").Split('|');
+		if (native.Length == 4)
+		{
+			NativeAd.servedTitle = native[0];
+			NativeAd.servedCallToAction = native[1];
+			NativeAd.servedIconUrl = native[2];
+			NativeAd.servedCoverUrl = native[3];
+		}
+		string noFill = Environment.GetEnvironmentVariable("AD_NO_FILL") ?? "";
+		if (noFill.Contains("admob"))
+			GoogleMobileAd.failLoads = true;
+		if (noFill.Contains("facebook"))
+			AdView.failLoads = InterstitialAd.failLoads = NativeAd.failLoads = true;
 
 		Make.Obj("HomeController").AddComponent<HomeController>();
 		MenuController menu = Make.Obj("MenuController").AddComponent<MenuController>();

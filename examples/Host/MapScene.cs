@@ -1,5 +1,6 @@
 // The host's part: the "MapScene" scene as Unity would load it: the map loader, the camera with
-// the level dialog, and one map tile per level file of the current game mode.
+// the level dialog, one map tile per level file of the current game mode, and the shop set with
+// the map's shop button.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,6 +18,18 @@ public static class MapScene
 			movement.dialogStars[i] = Make.Obj("levelStar" + (i + 1), movement.levelDialog.transform);
 		Make.Button("playBtn", movement.levelDialog.transform, movement.HandlePlayBtn);
 		Make.Button("closeLevelBtn", movement.levelDialog.transform, movement.HandleCloseBtn);
+		// Closing the shop on the map reopens the dialog of the last tile pressed in this mode.
+		movement.checkToPopupGetFreeCoin = true;
+
+		// The shop set on a canvas laid out like GamePlay's, with the popups' blur.
+		Transform canvas = Make.Obj("Canvas").transform;
+		canvas.localScale = new Vector3(10f / 1280f, 10f / 1280f, 1f);
+		PopupController popup = Make.Obj("PopupController").AddComponent<PopupController>();
+		popup.blurObject = Make.Image("blurObject", canvas).gameObject;
+		popup.blurObject.SetActive(false);
+		FreeCoinHandler freeCoin = Make.Obj("freeCoinHandler").AddComponent<FreeCoinHandler>();
+		ShopSet.Build(canvas, Make.Prefabs(), freeCoin, Make.Obj("cartController").AddComponent<CartController>());
+		Make.Button("mapShopBtn", canvas, freeCoin.PopupShop).transform.localPosition = new Vector3(250f, 560f, 0f);
 
 		DataLoader loader = Make.Obj("DataLoader").AddComponent<DataLoader>();
 		string[] sprites = { "locked", "unplayed", "played", "star", "emptyStar" };

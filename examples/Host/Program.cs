@@ -130,6 +130,12 @@ public static class Program
 			if (go.activeInHierarchy && go.GetComponent<Text>() is Text text && text.enabled)
 				s.Append("\ntext " + go.name + ": " + text.text);
 		foreach (GameObject go in Engine.Objects)
+			if (go.activeInHierarchy && go.name.EndsWith("Progress") && go.GetComponent<Image>() is Image bar)
+				s.Append("\nbar " + go.name + ": " + bar.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+		foreach (GameObject go in Engine.Objects)
+			if (go.activeInHierarchy && (go.name.StartsWith("activeStar") || go.name.StartsWith("completeStar") || go.name.StartsWith("completeNativeStar")))
+				s.Append("\nstar: " + go.name);
+		foreach (GameObject go in Engine.Objects)
 			if (go.activeInHierarchy && (go.name.EndsWith("Dlg") || go.name.EndsWith("Dialog")))
 				s.Append("\nopen: " + go.name);
 		return s.ToString();
