@@ -8,34 +8,11 @@ using Xunit;
 /// </summary>
 public class SlipTests
 {
-	/// <summary>A swap that makes a chain, as "R1 C1 R2 C2": the piece from (R2, C2) ends in it.</summary>
-	static string ValidSwap()
+	/// <summary>A swap that makes a chain at its first cell, so the second cell's piece ends in it.</summary>
+	static string ChainSwap()
 	{
-		Cookie[,] items = ItemEventHandler.itemMatrix;
-		for (int r = 0; r < 8; r++)
-			for (int c = 0; c < 8; c++)
-				foreach (var (r2, c2) in new[] { (r, c + 1), (r + 1, c) })
-				{
-					if (r2 > 7 || c2 > 7 || items[r, c].GetGameObject() == null || items[r2, c2].GetGameObject() == null
-						|| !items[r, c].GetCanSwap() || !items[r2, c2].GetCanSwap())
-						continue;
-					Cookie[,] copy = (Cookie[,])items.Clone();
-					copy[r, c] = items[r2, c2];
-					copy[r2, c2] = items[r, c];
-					if (ItemHandler.CheckValidChainAtItem(copy, r, c))
-						return r + " " + c + " " + r2 + " " + c2;
-					if (ItemHandler.CheckValidChainAtItem(copy, r2, c2))
-						return r2 + " " + c2 + " " + r + " " + c;
-				}
-		return null;
-	}
-
-	static bool OnBoard(string type)
-	{
-		foreach (Cookie item in ItemEventHandler.itemMatrix)
-			if (item.GetItemType().Equals(type) && item.GetGameObject() != null)
-				return true;
-		return false;
+		int[] s = Play.FindSwap((b, r1, c1, r2, c2) => ItemHandler.CheckValidChainAtItem(b, r1, c1));
+		return string.Join(" ", s);
 	}
 
 	[Fact]
@@ -71,7 +48,7 @@ public class SlipTests
 	{
 		Play.Start(3);
 		Play.Level("arcadeBtn");
-		string swap = ValidSwap();
+		string swap = ChainSwap();
 		string[] at = swap.Split(' ');
 		GameObject piece = ItemEventHandler.itemMatrix[int.Parse(at[2]), int.Parse(at[3])].GetGameObject();
 		new GameObject("coin").transform.SetParent(piece.transform, false);
@@ -84,13 +61,15 @@ public class SlipTests
 	{
 		Play.Start(3);
 		Play.Level("challengeBtn");
-		Play.Run("swap " + ValidSwap(), "wait 3");
-		Assert.True(OnBoard(Cookie.animal));
+		Play.Swap(Play.ValidSwap());
+		Play.Run("wait 3");
+		Assert.NotEmpty(Play.Cells(Cookie.animal));
 
 		Play.Start(3);
 		Play.Level("actionBtn");
-		Play.Run("swap " + ValidSwap(), "wait 3");
-		Assert.True(OnBoard(Cookie.gift));
+		Play.Swap(Play.ValidSwap());
+		Play.Run("wait 3");
+		Assert.NotEmpty(Play.Cells(Cookie.gift));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
