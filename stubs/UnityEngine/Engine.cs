@@ -120,6 +120,11 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed && b.started && b.isActiveAndEnabled)
 					Send(b, "OnGUI");
+			DestroyDue();
+		}
+
+		static void DestroyDue()
+		{
 			foreach (var d in destroys.ToArray())
 				if (d.at <= Time.time + 1e-5f)
 				{
@@ -378,12 +383,7 @@ namespace UnityEngine
 				if (b.gameObject.activeInHierarchy)
 					Awake(b);
 			// What Awake destroyed is gone before the first Start, as when Unity loads a scene.
-			foreach (var d in destroys.ToArray())
-				if (d.at <= Time.time)
-				{
-					destroys.Remove(d);
-					DestroyNow(d.target);
-				}
+			DestroyDue();
 		}
 
 		internal static void LoadLevel(string name) => pendingScene = name;
