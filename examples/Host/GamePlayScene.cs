@@ -433,16 +433,14 @@ public static class GamePlayScene
 		score.actionHandler = time.actionHandler = action;
 		time.clock = arcade.clock;
 
-		// for G8 (issue 4): InitGamePlay.animalPrefabs / giftPrefab
-		GameObject[] animalPrefabs = new GameObject[colours];
+		// Challenge's animal per colour (carrying the child the catch flies) and Action's gift.
+		init.animalPrefabs = new GameObject[colours];
 		for (int c = 0; c < colours; c++)
 		{
-			animalPrefabs[c] = Piece(filling.animalName + (c + 1), (c + 1).ToString(), false);
-			Make.Sprite(challenge.animalName, animalPrefabs[c].transform);
+			init.animalPrefabs[c] = Piece(filling.animalName + (c + 1), (c + 1).ToString(), false);
+			Make.Sprite(challenge.animalName, init.animalPrefabs[c].transform);
 		}
-		GameObject giftPrefab = Piece(filling.giftName, "Untagged", false);
-		Make.Text("giftScore", giftPrefab.transform).gameObject.AddComponent<Animator>();
-		init.animalPrefabs = animalPrefabs;
-		init.giftPrefab = giftPrefab;
+		init.giftPrefab = Piece(filling.giftName, "Untagged", false);
+		Make.Text("giftScore", init.giftPrefab.transform).gameObject.AddComponent<Animator>();
 	}
 }
