@@ -59,25 +59,6 @@ public class AdsTests : IDisposable
 		return PelneVia.pelneVia;
 	}
 
-	/// <summary>Runs the commands and returns what the game logged meanwhile.</summary>
-	static string Logged(params string[] commands)
-	{
-		TextWriter err = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		Debug.unityLogger.logEnabled = true;
-		try
-		{
-			Play.Run(commands);
-		}
-		finally
-		{
-			Console.SetError(err);
-			Debug.unityLogger.logEnabled = false;
-		}
-		return log.ToString();
-	}
-
 	static int Count(string log, string line) => log.Split('\n').Count(l => l.StartsWith(line));
 
 	public void Dispose()
@@ -98,10 +79,10 @@ public class AdsTests : IDisposable
 		Assert.Equal(new[] { "admob", "facebook" }, ads.lstBanner.Select(a => a.name));
 		Assert.Equal(new[] { "facebook", "admob" }, ads.lstFullScreen.Select(a => a.name));
 
-		string log = Logged("click arcadeBtn", "tile 1", "click playBtn", "wait 14");
+		string log = Play.Logged("click arcadeBtn", "tile 1", "click playBtn", "wait 14");
 		Assert.Contains("GoogleMobileAd: BANNER banner shown", log);
 		Assert.Contains("Interstitial facebook ad loaded.", log);
-		log = Logged("click pauseBtn", "click pauseHomeBtn", "wait 1");
+		log = Play.Logged("click pauseBtn", "click pauseHomeBtn", "wait 1");
 		Assert.Contains("GoogleMobileAd: BANNER banner hidden", log);
 		Assert.DoesNotContain("banner shown", log);
 
