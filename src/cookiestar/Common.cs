@@ -11,12 +11,13 @@ namespace cookiestar
 	public class Common
 	{
 		/// <summary>
-		/// Moves obj's world position to dest over about t seconds, like ItemHandler.MoveItemByTime.
+		/// Moves obj's world position to dest over about t seconds, like ItemHandler.MoveItemByTime;
+		/// once its time is up it lands on dest, whatever else moved obj meanwhile.
 		/// </summary>
 		public static IEnumerator MoveObject(GameObject obj, Vector3 dest, float t, float epsilon)
 		{
 			float i = 0, rate = 1 / (t > 0 ? t : 1);
-			while (obj != null && (Mathf.Abs(obj.transform.position.x - dest.x) > epsilon || Mathf.Abs(obj.transform.position.y - dest.y) > epsilon))
+			while (obj != null && i < 1 && (Mathf.Abs(obj.transform.position.x - dest.x) > epsilon || Mathf.Abs(obj.transform.position.y - dest.y) > epsilon))
 			{
 				i += Time.deltaTime * rate;
 				obj.transform.position = Vector3.Lerp(obj.transform.position, dest, i);
@@ -28,12 +29,12 @@ namespace cookiestar
 		}
 
 		/// <summary>
-		/// Moves obj's local position to dest over about t seconds.
+		/// Moves obj's local position to dest over about t seconds, landing on dest once its time is up.
 		/// </summary>
 		public static IEnumerator MoveLocalObject(GameObject obj, Vector3 dest, float t, float epsilon)
 		{
 			float i = 0, rate = 1 / (t > 0 ? t : 1);
-			while (obj != null && (Mathf.Abs(obj.transform.localPosition.x - dest.x) > epsilon || Mathf.Abs(obj.transform.localPosition.y - dest.y) > epsilon))
+			while (obj != null && i < 1 && (Mathf.Abs(obj.transform.localPosition.x - dest.x) > epsilon || Mathf.Abs(obj.transform.localPosition.y - dest.y) > epsilon))
 			{
 				i += Time.deltaTime * rate;
 				obj.transform.localPosition = Vector3.Lerp(obj.transform.localPosition, dest, i);
