@@ -246,6 +246,8 @@ public static class GamePlayScene
 		native.callToActionButtonLose = NativeBtn("nativeCallToActionButtonLose", nativeLose);
 		native.callToActionWin = Txt("nativeCallToActionWin", native.callToActionButtonWin.transform, 0f, 0f);
 		native.callToActionLose = Txt("nativeCallToActionLose", native.callToActionButtonLose.transform, 0f, 0f);
+		Btn("nativeAdChoicesWin", nativeWin, native.AdChoices, 250f, -400f);
+		Btn("nativeAdChoicesLose", nativeLose, native.AdChoices, 250f, -400f);
 		native.nativeAdsId = "cookiestar.native";
 
 		// Popups: notices, the mission, the instruction (child 0 the figure, child 1 one variant
@@ -277,12 +279,13 @@ public static class GamePlayScene
 		levelAds.downloadBtn = Btn("downloadBtn", levelAds.levelAds.transform, levelAds.HandleDownloadBtn, 0f, -300f, false);
 		Btn("closeLevelAdsBtn", levelAds.levelAds.transform, levelAds.CloseLevelAds, 250f, 300f);
 
-		// Prefabs. Pieces: tag = colour digit, sprite, animator, collider and a child tagged
-		// ExplodedTag for the explosion (hidden until it plays).
-		GameObject Piece(string name, string tag, bool explodes = true)
+		// Prefabs. Pieces: tag = colour digit, sprite, animator, collider (none on chocolate, which
+		// a press can't pick) and a child tagged ExplodedTag for the explosion (hidden until it plays).
+		GameObject Piece(string name, string tag, bool explodes = true, bool pickable = true)
 		{
 			GameObject piece = Make.Sprite(name, prefabs, tag);
-			piece.AddComponent<BoxCollider2D>();
+			if (pickable)
+				piece.AddComponent<BoxCollider2D>();
 			if (explodes)
 				Make.Sprite("exploded", piece.transform, ExplodedTag).GetComponent<SpriteRenderer>().enabled = false;
 			return piece;
@@ -351,10 +354,10 @@ public static class GamePlayScene
 		}
 		init.magicPrefab = Piece("Magic", "magic");
 		init.cookieStarPrefab = Piece("CookieStar", "Untagged", false);
-		GameObject chocolatex2 = Piece("Chocolatex2", "Untagged", false);
+		GameObject chocolatex2 = Piece("Chocolatex2", "Untagged", false, false);
 		for (int i = 0; i < 3; i++)
 			Make.Sprite("chocolatePiece" + (i + 1), chocolatex2.transform).GetComponent<SpriteRenderer>().enabled = false;
-		init.chocolatePrefabs = new GameObject[] { Piece("Chocolate", "Untagged", false), chocolatex2 };
+		init.chocolatePrefabs = new GameObject[] { Piece("Chocolate", "Untagged", false, false), chocolatex2 };
 		init.scorePrefab = Make.Obj("scorePrefab", prefabs);
 		init.scorePrefab.AddComponent<Text>();
 		init.scorePrefab.AddComponent<Animator>();
