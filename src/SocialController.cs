@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Opens the share pages for the texts the ad server sent in PelneVia.pelneVia.dataInfo.
+/// Opens the share pages for the texts the ad server sent in PelneVia.pelneVia.dataInfo, or
+/// without them while none has come.
 /// </summary>
 public class SocialController
 {
@@ -10,11 +11,11 @@ public class SocialController
 
 	public void PostFB()
 	{
-		Application.OpenURL("https://www.facebook.com/sharer/sharer.php?u=" + Uri.EscapeDataString(PelneVia.pelneVia.dataInfo.facebook_share.link));
+		Application.OpenURL("https://www.facebook.com/sharer/sharer.php?u=" + Uri.EscapeDataString(PelneVia.pelneVia.dataInfo.facebook_share.link ?? ""));
 	}
 
 	public void PostTwitter()
 	{
-		Application.OpenURL("https://twitter.com/intent/tweet?text=" + Uri.EscapeDataString(PelneVia.pelneVia.dataInfo.twiter_share.message));
+		Application.OpenURL("https://twitter.com/intent/tweet?text=" + Uri.EscapeDataString(PelneVia.pelneVia.dataInfo.twiter_share.message ?? ""));
 	}
 }

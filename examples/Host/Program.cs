@@ -76,7 +76,7 @@ public static class Program
 		Button button = go != null ? go.GetComponent<Button>() : null;
 		if (button == null || !button.isActiveAndEnabled || !button.interactable)
 			return "no active button " + name;
-		button.onClick.Invoke();
+		Engine.Guard(button.onClick.Invoke);
 		Engine.Step(frame);
 		return "clicked " + name;
 	}

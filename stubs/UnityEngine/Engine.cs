@@ -230,7 +230,8 @@ namespace UnityEngine
 			});
 		}
 
-		static void Guard(Action action)
+		/// <summary>Runs game code as Unity does: an exception is logged and the game goes on.</summary>
+		public static void Guard(Action action)
 		{
 			try
 			{
