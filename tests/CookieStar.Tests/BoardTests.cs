@@ -178,21 +178,60 @@ public class BoardTests
 	[Fact]
 	public void MatchBesideTheChocolateCracksIt()
 	{
-		int[] s = null;
-		for (int seed = 1; seed <= 40 && s == null; seed++)
+		// Puzzle level 2 (opened by level 1's stars) has a double chocolate at (7, 0): a match beside
+		// it steps it down to a single one, a second match frees the cell.
+		int[] Beside() => Play.FindSwap((b, r1, c1, r2, c2) => ItemHandler.CheckValidChainAtItem(b, 6, 0) || ItemHandler.CheckValidChainAtItem(b, 7, 1));
+		for (int seed = 1; seed <= 40; seed++)
 		{
 			Play.StartLocal(seed);
-			Play.Level("puzzleBtn");
-			s = Play.FindSwap((b, r1, c1, r2, c2) => ItemHandler.CheckValidChainAtItem(b, 6, 7) || ItemHandler.CheckValidChainAtItem(b, 7, 6));
+			PlayerPrefs.SetInt("KEY_STARS_Puzzle_1", 1);
+			Play.Level("puzzleBtn", 2);
+			int[] s = Beside();
+			if (s == null)
+				continue;
+			Assert.Equal(Cookie.chocolatex2, M[7, 0].GetItemType());
+			Assert.Equal(2, LockedController.lockItemNumber);
+			Play.Swap(s);
+			Play.Run("wait 3");
+			Assert.Equal(Cookie.chocolate, M[7, 0].GetItemType());
+			Assert.Equal(1, LockedController.lockItemNumber);
+			if ((s = Beside()) == null)
+				continue;
+			Play.Swap(s);
+			Play.Run("wait 3");
+			Assert.Empty(Play.Cells(Cookie.chocolate));
+			Assert.Equal(0, LockedController.lockItemNumber);
+			Assert.NotNull(M[7, 0].GetGameObject());
+			Assert.Empty(Engine.Exceptions);
+			return;
 		}
-		Assert.Equal(Cookie.chocolate, M[7, 7].GetItemType());
-		Assert.Equal(1, LockedController.lockItemNumber);
-		Play.Swap(s);
-		Play.Run("wait 3");
-		Assert.Empty(Play.Cells(Cookie.chocolate));
-		Assert.Equal(0, LockedController.lockItemNumber);
-		Assert.NotNull(M[7, 7].GetGameObject());
-		Assert.Empty(Engine.Exceptions);
+		Assert.Fail("no seed with two matches beside the chocolate");
+	}
+
+	[Fact]
+	public void ChocolateCantBeSwapped()
+	{
+		// Issue 9: dragging the chocolate, or a piece onto it, where the swap would make a chain.
+		Play.StartLocal(1);
+		Play.Run("seed 3");
+		Play.Level("puzzleBtn");
+		Cookie chocolate = M[7, 7];
+		string moves = Play.Text("puzzleMoveRemainText");
+		Play.Run("swap 7 7 6 7", "wait 2", "swap 6 7 7 7", "wait 2");
+		Assert.Same(chocolate, M[7, 7]);
+		Assert.Equal(Cookie.chocolate, chocolate.GetItemType());
+		Assert.Equal(moves, Play.Text("puzzleMoveRemainText"));
+	}
+
+	[Fact]
+	public void SwapOnPiecesBeingMergedStillRefills()
+	{
+		// Issue 9: the last swap takes two pieces of a run of four that the refill is merging.
+		Play.StartLocal(1);
+		Play.Run("seed 5", "click arcadeBtn", "tile 1", "click playBtn", "wait 6", "swap 3 2 3 3", "wait 3", "swap 1 3 1 4", "wait 3",
+			"swap 1 4 1 5", "wait 3", "swap 3 2 3 3", "wait 3", "swap 1 4 1 5", "wait 10");
+		Assert.Equal(0, ItemEventHandler.swapQueue);
+		Assert.All(M.Cast<Cookie>(), k => Assert.NotNull(k.GetGameObject()));
 	}
 
 	[Fact]
