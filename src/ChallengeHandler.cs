@@ -133,6 +133,7 @@ public class ChallengeHandler : MonoBehaviour
 			}
 			
 			score += scoreEachAnimal;
+			StartCoroutine(UpdateScore());
 
 			Destroy(obj, 3f);
 		}

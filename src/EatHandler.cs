@@ -418,7 +418,7 @@ public class EatHandler : MonoBehaviour {
 											tmpItems[r,c+v].DisableSelect(true);
 										}
 										else if (tmpItems [r, c + v].GetItemType ().Equals (Cookie.normal)) {
-											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, mPoint_v,tmpItems [r, mPoint_v].GetLocalPostion(), (Mathf.Abs(c - (c + v)) / (float)InitGamePlay.row)));
+											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, mPoint_v,tmpItems [r, mPoint_v].GetLocalPostion(), (Mathf.Abs(mPoint_v - (c + v)) / (float)InitGamePlay.row)));
 											tmpItems = ExplodeLockedPartner(tmpItems,r,c+v,ItemEventHandler.fireMagic);
 											cellEventHandler.RemoveCell (r - 2, (c + v) - 2, ItemEventHandler.fireMagic);
 											tmpItems [r, c + v].SetSelected (true);
@@ -550,10 +550,12 @@ public class EatHandler : MonoBehaviour {
 								while (!tmpItems [r, c].GetSelected () && !tmpItems [r + hc, c + h_top].GetSelected () && tmpItems [r, c].GetGameObjectTagName ().Equals (tmpItems [r + hc, c + h_top].GetGameObjectTagName ())) {
 									h_top++;
 								}
-								// This first keeps the longest one-sided reach; the check after it
-								// replaces it when the full two-sided length is longer.
+								// This first keeps the longest one-sided reach with its row; the check
+								// after it replaces it when the full two-sided length is longer.
 								if (h_top > right_oppisite_tmp) {
 									right_oppisite_tmp = h_top;
+									left_oppisite_tmp = h_bottom;
+									mPoint_h = r + hc;
 								}
 
 								//Check Bottom Point
@@ -613,7 +615,7 @@ public class EatHandler : MonoBehaviour {
 											tmpItems[r+v,c].DisableSelect(true);
 										}
 										else if (tmpItems [r + v, c].GetItemType ().Equals (Cookie.normal)) {
-											StartCoroutine (MoveAndMerge (tmpItems [r + v, c], mPoint_h, c, tmpItems [mPoint_h, c].GetLocalPostion(),(Mathf.Abs( (r + v) - r) / (float)InitGamePlay.row)));
+											StartCoroutine (MoveAndMerge (tmpItems [r + v, c], mPoint_h, c, tmpItems [mPoint_h, c].GetLocalPostion(),(Mathf.Abs( (r + v) - mPoint_h) / (float)InitGamePlay.row)));
 											tmpItems = ExplodeLockedPartner(tmpItems,r+v,c,ItemEventHandler.fireMagic);
 											cellEventHandler.RemoveCell ((r + v) - 2, c - 2,ItemEventHandler.fireMagic);
 											tmpItems [r + v, c].SetSelected (true);
@@ -1071,7 +1073,7 @@ public class EatHandler : MonoBehaviour {
 					cellEventHandler.RemoveCell (rowIndex - 2, colIndex - 2, fireMagic);
 
 				}
-			} else if(items[rowIndex,colIndex].GetItemType ().Equals(Cookie.animal)){
+			} else if(!items [rowIndex, colIndex].GetSelected () && items[rowIndex,colIndex].GetItemType ().Equals(Cookie.animal)){
 				
 				// An animal is caught only once, because being selected keeps it out of this
 				// branch next time.

@@ -235,6 +235,44 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ARunCrossingAVerticalRunOnOneSideMergesInItsOwnRow()
+	{
+		// Issue 13: column 2 holds a run of three colour-5 pieces whose middle is an animal, so the
+		// first sweep can't start the run (3, 2) (3, 3) (3, 4); the second sweep must merge it there.
+		Play.StartLocal(3);
+		Play.Level("challengeBtn");
+		for (int r = 0; r < 8; r++)
+			for (int c = 0; c < 8; c++)
+				M[r, c].GetGameObject().tag = ((r + 2 * c) % 4 + 1).ToString();
+		foreach (var (r, c) in new[] { (2, 2), (3, 2), (4, 2), (3, 3), (3, 4) })
+			M[r, c].GetGameObject().tag = "5";
+		M[3, 2] = new Cookie(M[3, 2].GetGameObject(), Cookie.animal);
+		Cookie[] above = { M[2, 3], M[2, 4] }, beside = { M[3, 3], M[3, 4] };
+		Cookie[,] after = GameObject.Find("eatHandler").GetComponent<EatHandler>().EatAllValidChain(M);
+		Assert.All(beside, k => Assert.True(k.GetSelected()));
+		Assert.All(above, k => Assert.False(k.GetSelected()));
+		Assert.Equal(Cookie.boom, after[3, 2].GetItemType());
+	}
+
+	[Fact]
+	public void AnAnimalHitTwiceInOnePassIsCaughtOnceAndItsScoreShown()
+	{
+		// Issue 13: as by a boom and then a thunder; the catch's score reaches the score text.
+		Play.StartLocal(3);
+		Play.Level("challengeBtn");
+		Play.Swap(Play.ValidSwap());
+		Play.Run("wait 3");
+		var (r, c) = Play.Cells(Cookie.animal)[0];
+		Cookie[,] padded = ItemHandler.CloneToWrapMatrix(M);
+		EatHandler eat = GameObject.Find("eatHandler").GetComponent<EatHandler>();
+		eat.EatItem(padded, r + 2, c + 2);
+		eat.EatItem(padded, r + 2, c + 2);
+		Play.Run("wait 8");
+		Assert.Equal(1, ChallengeHandler.GetAnimalCatched());
+		Assert.Equal(ChallengeHandler.GetScore().ToString(), Play.Text("challengeScoreText"));
+	}
+
+	[Fact]
 	public void MissionDialogThenScoreBarStars()
 	{
 		Play.StartLocal(1);
