@@ -339,12 +339,12 @@ public class GamePlayController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closing the invite dialog activates both failure dialogs, the native and the plain one.
+	/// Closing the invite dialog brings back the failure dialog that was shown, native or plain.
 	/// </summary>
 	public void ShowInviteDlg(bool val){
 		inviteDlg.SetActive(val);
-		gameFailureDlg.SetActive(!val);
-		gameFailureNativeDlg.SetActive(!val);
+		gameFailureDlg.SetActive(!val && !NativeAds.nativeAppLoaded);
+		gameFailureNativeDlg.SetActive(!val && NativeAds.nativeAppLoaded);
 	}
 
 	public void CloseInviteDgl(){		

@@ -190,7 +190,7 @@ public class FlowTests
 		Assert.True(Play.Open("inviteDlg") && !Play.Open("gameFailureDlg"));
 		Assert.Contains("GameSlyce: invite friends", log);
 		Play.Run("click closeInviteBtn");
-		Assert.True(!Play.Open("inviteDlg") && Play.Open("gameFailureDlg"));
+		Assert.True(!Play.Open("inviteDlg") && Play.Open("gameFailureDlg") && !Play.Open("gameFailureNativeDlg"));
 	}
 
 	[Fact]
