@@ -73,9 +73,9 @@ public class LevelAdsController : MonoBehaviour {
 
     private IEnumerator LoadIcon(string URL)
     {
-        // Only URLs with a three-letter extension are requested, e.g. "a.png"; anything else is
-        // replaced by null.
-        if (URL.LastIndexOf('.') != URL.Length - 4)
+        // Only URLs whose last path part has a dot are requested, e.g. "a/b.png", "a/b.jpeg" or
+        // "a/b.png?v=2"; anything else is replaced by null.
+        if (URL.LastIndexOf('.') < URL.LastIndexOf('/'))
         {
             URL = null;
         }
@@ -93,6 +93,7 @@ public class LevelAdsController : MonoBehaviour {
         else
         {
             Debug.Log(imgurl.error);
+            imgurl.Dispose();
         }
     }
 

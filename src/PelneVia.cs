@@ -119,8 +119,9 @@ public class PelneVia : MonoBehaviour
         form.AddField("versionName", VERSION_NAME);
         form.AddField("screenWidth", Screen.width.ToString());
         form.AddField("screenHigh", Screen.height.ToString());
-        // The stored time from the previous response. On the first run nothing has been saved yet.
-        string dateReward = PlayerPrefs.GetString("timereward", null);
+        // The stored time from the previous response. On the first run nothing has been saved yet,
+        // so an empty time is sent.
+        string dateReward = PlayerPrefs.GetString("timereward", string.Empty);
         form.AddField("time", dateReward);
         Debug.Log(dateReward);
 
@@ -163,6 +164,10 @@ public class PelneVia : MonoBehaviour
                     string url = urls[UnityEngine.Random.Range(0, urls.Length)];
                     StartCoroutine(IELoadImageAndAddToList(url, dataInfo.twiter_share.twitterImage));
                 }
+                else
+                {
+                    finishLoadedAds += 1;
+                }
                 // The server's reward time is stored and sent back as the "time" field on the next
                 // GetFullScreen request.
                 PlayerPrefs.SetString("timereward", dataInfo.daily_reward.time);
@@ -183,9 +188,9 @@ public class PelneVia : MonoBehaviour
 
     IEnumerator IELoadImageFullScreen(string URL)
     {
-        // Only a URL whose last dot is four characters from the end is kept, such as "a/b.png"
-        // (length 7, dot at 3). "a/b.jpeg" fails this test.
-        if (URL.LastIndexOf('.') != URL.Length - 4)
+        // Only a URL whose last path part has a dot is kept, such as "a/b.png", "a/b.jpeg" or
+        // "a/b.png?v=2". "a/b" fails this test.
+        if (URL.LastIndexOf('.') < URL.LastIndexOf('/'))
             URL = null;
         WWW imgurl = new WWW(URL);
         yield return imgurl;
@@ -199,13 +204,13 @@ public class PelneVia : MonoBehaviour
         else
         {
             Debug.Log(imgurl.error);
+            imgurl.Dispose();
         }
     }
     IEnumerator IELoadImageAndAddToList(string URL, Texture2D destination)
     {
-        // Same extension test as IELoadImageFullScreen: the last dot must sit four characters from
-        // the end.
-        if (URL.LastIndexOf('.') != URL.Length - 4)
+        // Same extension test as IELoadImageFullScreen: the last path part must have a dot.
+        if (URL.LastIndexOf('.') < URL.LastIndexOf('/'))
             URL = null;
         WWW imgurl = new WWW(URL);
         yield return imgurl;
@@ -218,6 +223,7 @@ public class PelneVia : MonoBehaviour
         else
         {
             Debug.Log(imgurl.error);
+            imgurl.Dispose();
             finishLoadedAds += 1;
         }
     }
@@ -472,7 +478,10 @@ public class PelneVia : MonoBehaviour
     {
         try
         {
-            // This indexes lstBanner directly. An empty list throws, and the catch below logs it.
+            // The failure handlers may have left the index past the list's end, so it is wrapped
+            // as in RequestBanner. An empty list throws, and the catch below logs it.
+            if (indexBanner > lstBanner.Count - 1)
+                indexBanner = 0;
             if (lstBanner[indexBanner].name.Equals("admob"))
             {
                 if (banner != null && banner.IsLoaded)

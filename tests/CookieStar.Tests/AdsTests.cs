@@ -16,15 +16,21 @@ using Xunit;
 /// </summary>
 public class AdsTests : IDisposable
 {
-	static readonly string served = StartBackend();
+	static readonly string ads = AdsFolder();
+	static readonly string served = StartBackend(ads);
 
-	static string StartBackend()
+	static string AdsFolder()
 	{
 		string root = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(root, "examples", "ads")))
 			root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+		return Path.Combine(root, "examples", "ads");
+	}
+
+	static string StartBackend(string folder)
+	{
 		int port = FreePort();
-		new Thread(() => backend::Program.Main(new[] { Path.Combine(root, "examples", "ads"), port.ToString() })) { IsBackground = true }.Start();
+		new Thread(() => backend::Program.Main(new[] { folder, port.ToString() })) { IsBackground = true }.Start();
 		for (int i = 0; i < 100; i++)
 			try
 			{
@@ -36,6 +42,21 @@ public class AdsTests : IDisposable
 				Thread.Sleep(20);
 			}
 		return "http://127.0.0.1:" + port;
+	}
+
+	/// <summary>A backend serving a copy of examples/ads whose ad config edit changes.</summary>
+	static string Serve(Func<string, string> edit)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "ads-" + Guid.NewGuid());
+		foreach (string file in Directory.GetFiles(ads, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(folder, Path.GetRelativePath(ads, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		string config = Path.Combine(folder, "get_android_ad.json");
+		File.WriteAllText(config, edit(File.ReadAllText(config)));
+		return StartBackend(folder);
 	}
 
 	static int FreePort()
@@ -120,6 +141,34 @@ public class AdsTests : IDisposable
 		ads.dataInfo.levelAds.image = "";
 		Play.Run("click pauseBtn", "click pauseReplayBtn", "wait 1");
 		Assert.Equal("no active button levelAdsBtn", Play.Run("click levelAdsBtn"));
+	}
+
+	[Fact]
+	public void ImageUrlsWithAQueryLoadAndEveryLoadStepIsCounted()
+	{
+		// Issue 13: the config request, the full-screen image, the share image (or its skip) and
+		// the more apps list make four steps.
+		PelneVia ads = Start(Serve(json => json.Replace(".png", ".png?v=2")));
+		Assert.True(ads.FullSceenImage.width > 1 && ads.dataInfo.twiter_share.twitterImage.width > 1);
+		Assert.Equal(4, ads.finishLoadedAds);
+		Play.Level("arcadeBtn");
+		Play.Run("click levelAdsBtn", "wait 0.1");
+		Assert.Equal(60, GameObject.Find("imageAds").GetComponent<Image>().sprite.texture.width);
+
+		ads = Start(Serve(json => json.Replace("\"http://ads-backend.example/images/share1.png;http://ads-backend.example/images/share2.png\"", "\"\"")));
+		Assert.Equal(4, ads.finishLoadedAds);
+	}
+
+	[Fact]
+	public void BannerAskedForAgainOnceItsRetriesRanOut()
+	{
+		// Issue 13: AdMob alone and failing uses up the retries with the index past the list.
+		GoogleMobileAd.failLoads = true;
+		Start(Serve(json => json.Replace("\"facebook\": 2", "\"facebook\": 0")));
+		Play.Level("arcadeBtn");
+		Play.Run("wait 8");
+		GoogleMobileAd.failLoads = false;
+		Assert.Contains("GoogleMobileAd: BANNER banner shown", Play.Logged("click pauseBtn", "click pauseReplayBtn", "wait 14"));
 	}
 
 	[Fact]
