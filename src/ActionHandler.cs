@@ -110,7 +110,7 @@ public class ActionHandler : MonoBehaviour {
 				if (animatorScoreGift != null) {
 					animatorScoreGift.SetBool ("isScale", true);
 					yield return new WaitForSeconds (ScoreHandler.displayScoreDuration);
-					animatorScoreGift.SetBool ("isScale", true);
+					animatorScoreGift.SetBool ("isScale", false);
 				}
 
 				Destroy (scoreGiftObj);

@@ -113,8 +113,9 @@ public class ExplodedHandler : MonoBehaviour {
             SoundController.sound.ExplodeBoom();
 
             // The counter lets only one push wave run at a time, so bombs that go off together
-            // don't stack their outward moves.
-            if (ItemEventHandler.explodeBoomQueue < 1)
+            // don't stack their outward moves. Only the bomb that started the wave counts it down.
+            bool pushing = ItemEventHandler.explodeBoomQueue < 1;
+            if (pushing)
             {
                 ItemEventHandler.explodeBoomQueue++;
                 // Each leg of the push gets t/4, so the move out and the move back fit inside the
@@ -125,7 +126,7 @@ public class ExplodedHandler : MonoBehaviour {
             yield return new WaitForSeconds(t);
             Object.Destroy(tmpObj);
 
-            if (ItemEventHandler.explodeBoomQueue > 0)
+            if (pushing && ItemEventHandler.explodeBoomQueue > 0)
             {
                 ItemEventHandler.explodeBoomQueue--;
             }

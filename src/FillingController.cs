@@ -544,7 +544,7 @@ public class FillingController : MonoBehaviour {
 	private IEnumerator FallingItem(Cookie item, Vector3 position, float speed, float epsilon) {
 		GameObject obj = item.GetGameObject();
 		if(obj != null) {
-			int xIndex = InitGamePlay.col - 1 - Mathf.RoundToInt(item.GetLocalPostion().y);
+			int xIndex = InitGamePlay.row - 1 - Mathf.RoundToInt(item.GetLocalPostion().y);
 			int yIndex = Mathf.RoundToInt(item.GetLocalPostion().x);
 			yield return StartCoroutine(ItemHandler.MoveItemBySpeed(item, position, speed, epsilon));
 			if(ItemEventHandler.hasZiczac) {

@@ -48,8 +48,7 @@ public class FreeCoinHandler : MonoBehaviour {
 			HandleCloseShopBtn ();
 			break;
 		case FreeCoinState.GETCOIN:
-			StartCoroutine (TransferDialog (getCoinDlg, shopDlg, FreeCoinState.SHOP));
-			shopController.InitCart (cart);
+			HandleCloseGetCoinBtn ();
 			break;
 		case FreeCoinState.GETFREECOIN:
 			StartCoroutine (TransferDialog (getFreeCoinDlg, shopDlg, FreeCoinState.SHOP));

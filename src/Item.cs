@@ -87,6 +87,8 @@ public class Item : MonoBehaviour
 			// download error it stays.
 			Destroy(transform.GetChild(1).gameObject);
             www.Dispose();
+		} else {
+			www.Dispose();
 		}
 	}
 

@@ -692,7 +692,7 @@ namespace cookiestar
 					yield return new WaitForSeconds (0.03f);
 				}
 				item.isBoucing = true;
-				while (Mathf.Abs(obj.transform.localScale.x - targetScale.x) > epsilon || Mathf.Abs(obj.transform.localScale.y - targetScale.y) > epsilon)
+				while (obj != null && (Mathf.Abs(obj.transform.localScale.x - targetScale.x) > epsilon || Mathf.Abs(obj.transform.localScale.y - targetScale.y) > epsilon))
 				{
 
 					try{
@@ -705,6 +705,7 @@ namespace cookiestar
 					}
 					yield return null;
 				}
+				if (obj != null)
 					obj.transform.localScale = targetScale;
 			}
 			item.isBoucing = false;
