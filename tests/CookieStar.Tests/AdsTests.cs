@@ -16,21 +16,32 @@ using Xunit;
 /// </summary>
 public class AdsTests : IDisposable
 {
-	static readonly string ads = AdsFolder();
-	static readonly string served = StartBackend(ads);
+	static readonly string ads = CopyOfAds();
+	static readonly string served = StartBackend();
+	static readonly string config = Path.Combine(ads, "get_android_ad.json");
 
-	static string AdsFolder()
+	/// <summary>examples/ads copied to a temporary folder (removed when the tests end), so that a
+	/// test can change the ad config served.</summary>
+	static string CopyOfAds()
 	{
 		string root = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(root, "examples", "ads")))
 			root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-		return Path.Combine(root, "examples", "ads");
+		string examples = Path.Combine(root, "examples", "ads"), folder = Path.Combine(Path.GetTempPath(), "ads-" + Guid.NewGuid());
+		foreach (string file in Directory.GetFiles(examples, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(folder, Path.GetRelativePath(examples, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(folder, true);
+		return folder;
 	}
 
-	static string StartBackend(string folder)
+	static string StartBackend()
 	{
 		int port = FreePort();
-		new Thread(() => backend::Program.Main(new[] { folder, port.ToString() })) { IsBackground = true }.Start();
+		new Thread(() => backend::Program.Main(new[] { ads, port.ToString() })) { IsBackground = true }.Start();
 		for (int i = 0; i < 100; i++)
 			try
 			{
@@ -44,19 +55,14 @@ public class AdsTests : IDisposable
 		return "http://127.0.0.1:" + port;
 	}
 
-	/// <summary>A backend serving a copy of examples/ads whose ad config edit changes.</summary>
-	static string Serve(Func<string, string> edit)
+	string original;
+
+	/// <summary>The backend, serving the example ad config as edit changes it until the test ends.</summary>
+	string Serve(Func<string, string> edit)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "ads-" + Guid.NewGuid());
-		foreach (string file in Directory.GetFiles(ads, "*", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(folder, Path.GetRelativePath(ads, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
-		string config = Path.Combine(folder, "get_android_ad.json");
-		File.WriteAllText(config, edit(File.ReadAllText(config)));
-		return StartBackend(folder);
+		original ??= File.ReadAllText(config);
+		File.WriteAllText(config, edit(original));
+		return served;
 	}
 
 	static int FreePort()
@@ -86,6 +92,8 @@ public class AdsTests : IDisposable
 	{
 		GoogleMobileAd.failLoads = AdView.failLoads = InterstitialAd.failLoads = Vungle.failLoads = false;
 		NativeAd.servedTitle = null;
+		if (original != null)
+			File.WriteAllText(config, original);
 	}
 
 	[Fact]
