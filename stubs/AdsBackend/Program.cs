@@ -1,4 +1,4 @@
-// Stands in for the game's ad server (GAPS.md G33). PelneVia's four form posts get the file
+// Stands in for the game's ad server. PelneVia's four form posts get the file
 // FOLDER/<last path segment>.json, any other GET (image downloads) the file at the URL's path under
 // FOLDER. The game reaches it as its HTTP proxy, so requests arrive in proxy form
 // ("POST http://host/path HTTP/1.1"): http_proxy=http://127.0.0.1:PORT.

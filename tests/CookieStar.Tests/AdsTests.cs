@@ -154,7 +154,7 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void ImageUrlsWithAQueryLoadAndEveryLoadStepIsCounted()
 	{
-		// Issue 13: the config request, the full-screen image, the share image (or its skip) and
+		// The config request, the full-screen image, the share image (or its skip) and
 		// the more apps list make four steps.
 		PelneVia ads = Start(Serve(json => json.Replace(".png", ".png?v=2")));
 		Assert.True(ads.FullSceenImage.width > 1 && ads.dataInfo.twiter_share.twitterImage.width > 1);
@@ -170,7 +170,7 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void BannerAskedForAgainOnceItsRetriesRanOut()
 	{
-		// Issue 13: AdMob alone and failing uses up the retries with the index past the list.
+		// AdMob alone and failing uses up the retries with the index past the list.
 		GoogleMobileAd.failLoads = true;
 		Start(Serve(json => json.Replace("\"facebook\": 2", "\"facebook\": 0")));
 		Play.Level("arcadeBtn");

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 3: from Home, a mode's button, map tile 1 and Play, then swaps fed through the host;
+/// From Home, a mode's button, map tile 1 and Play, then swaps fed through the host;
 /// asserts on the board and the texts. Boards come from seeded starts, swaps from scanning them.
 /// </summary>
 public class BoardTests
@@ -211,7 +211,7 @@ public class BoardTests
 	[Fact]
 	public void ChocolateCantBeSwapped()
 	{
-		// Issue 9: dragging the chocolate, or a piece onto it, where the swap would make a chain.
+		// Dragging the chocolate, or a piece onto it, where the swap would make a chain.
 		Play.StartLocal(1);
 		Play.Run("seed 3");
 		Play.Level("puzzleBtn");
@@ -226,7 +226,7 @@ public class BoardTests
 	[Fact]
 	public void SwapOnPiecesBeingMergedStillRefills()
 	{
-		// Issue 9: the last swap takes two pieces of a run of four that the refill is merging.
+		// The last swap takes two pieces of a run of four that the refill is merging.
 		Play.StartLocal(1);
 		Play.Run("seed 5", "click arcadeBtn", "tile 1", "click playBtn", "wait 6", "swap 3 2 3 3", "wait 3", "swap 1 3 1 4", "wait 3",
 			"swap 1 4 1 5", "wait 3", "swap 3 2 3 3", "wait 3", "swap 1 4 1 5", "wait 10");
@@ -237,7 +237,7 @@ public class BoardTests
 	[Fact]
 	public void ARunCrossingAVerticalRunOnOneSideMergesInItsOwnRow()
 	{
-		// Issue 13: column 2 holds a run of three colour-5 pieces whose middle is an animal, so the
+		// Column 2 holds a run of three colour-5 pieces whose middle is an animal, so the
 		// first sweep can't start the run (3, 2) (3, 3) (3, 4); the second sweep must merge it there.
 		Play.StartLocal(3);
 		Play.Level("challengeBtn");
@@ -257,7 +257,7 @@ public class BoardTests
 	[Fact]
 	public void AnAnimalHitTwiceInOnePassIsCaughtOnceAndItsScoreShown()
 	{
-		// Issue 13: as by a boom and then a thunder; the catch's score reaches the score text.
+		// As by a boom and then a thunder; the catch's score reaches the score text.
 		Play.StartLocal(3);
 		Play.Level("challengeBtn");
 		Play.Swap(Play.ValidSwap());

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test per mended slip or unjoined part (G4 to G8), each failing without its mend.
+/// One test per mended slip or unjoined part, each failing without its mend.
 /// </summary>
 public class SlipTests
 {
