@@ -77,17 +77,17 @@ public class Parse
         {
             // Top level must be a JSON array of objects; each object must hold all five keys as
             // strings or the cast or lookup throws.
-            var dict = (IList)Json.Deserialize(strJson);
+            var apps = (IList)Json.Deserialize(strJson);
             
-            foreach (IDictionary kvpUpper in dict)
+            foreach (IDictionary app in apps)
             {
                 {
 					moreVo = new MoreVo();
-					moreVo.appUrl = (string)(kvpUpper[APP_URL]);
-					moreVo.title = (string)(kvpUpper[TITLE]);
-					moreVo.description = (string)(kvpUpper[DESCRIPTION]);
-					moreVo.thumbnailUrl = (string)(kvpUpper[THUMBNAI_URL]);
-					moreVo.star = ((string)(kvpUpper[STAR]));
+					moreVo.appUrl = (string)(app[APP_URL]);
+					moreVo.title = (string)(app[TITLE]);
+					moreVo.description = (string)(app[DESCRIPTION]);
+					moreVo.thumbnailUrl = (string)(app[THUMBNAI_URL]);
+					moreVo.star = ((string)(app[STAR]));
                 }
 				objects_list.Add(moreVo);
 
@@ -113,21 +113,21 @@ public class Parse
 		// giving an empty list.
 		var dict = Json.Deserialize(strJson) as Dictionary<string, object>;
 		try {
-			var ret = (Dictionary<string, object>)dict[RATING];
-			if(!ret.ContainsKey(ERROR_CODE)){
-				if(ret.ContainsKey(IST_COIN))
-					int.TryParse(((string)ret[IST_COIN]), out rewardInfo.rate_reward.coin);
+			var rating = (Dictionary<string, object>)dict[RATING];
+			if(!rating.ContainsKey(ERROR_CODE)){
+				if(rating.ContainsKey(IST_COIN))
+					int.TryParse(((string)rating[IST_COIN]), out rewardInfo.rate_reward.coin);
 
-				if(ret.ContainsKey(URL))
-					rewardInfo.rate_reward.url = (string)ret[URL];
+				if(rating.ContainsKey(URL))
+					rewardInfo.rate_reward.url = (string)rating[URL];
 			}
 		} catch(Exception ){}
 
 		try {
-			var ret = (Dictionary<string, object>)dict[WATCH_VIDEO];
-			if(!ret.ContainsKey(ERROR_CODE)){
-				if(ret.ContainsKey(IST_COIN))
-					int.TryParse(((string)ret[IST_COIN]), out rewardInfo.video_reward.coin);
+			var video = (Dictionary<string, object>)dict[WATCH_VIDEO];
+			if(!video.ContainsKey(ERROR_CODE)){
+				if(video.ContainsKey(IST_COIN))
+					int.TryParse(((string)video[IST_COIN]), out rewardInfo.video_reward.coin);
 			}
 		} catch(Exception){}
 
@@ -136,11 +136,11 @@ public class Parse
 			// video rewards read above.
 			if(!dict.ContainsKey(ERROR_CODE)){
 				if(dict.ContainsKey(INSTALL_APPS)){
-					var ret = (IList)dict[INSTALL_APPS];
+					var apps = (IList)dict[INSTALL_APPS];
 					int id = 0;
 					// A failing entry stops the loop but keeps the items added before it; ids are
 					// the zero-based position in the array.
-					foreach (Dictionary<string, object> itemList in ret) {
+					foreach (Dictionary<string, object> itemList in apps) {
 						installItem = GetInstallItem(itemList, id);
 						objects_list.Add(installItem);
 						id++;
@@ -160,9 +160,9 @@ public class Parse
 	private InstallItem GetInstallItem(Dictionary<string, object> item, int id){
 		var result = new InstallItem();
 		result.id = id;
-		result.name = ((string)item["name"]);
+		result.name = ((string)item[IST_NAME]);
 		result.iconUrl = ((string)item[IST_ICON]);
-		result.installUrl = ((string)item["url"]);
+		result.installUrl = ((string)item[IST_URL]);
 		int.TryParse((string)(item[IST_COIN]), out result.coin);
 		result.description = (string)item[DESCRIPTION];
 		return result;
@@ -171,91 +171,91 @@ public class Parse
     public DataInfo GetFullScreen(string strJson)
     {
         if (string.IsNullOrEmpty(strJson)) return null;
-		DataInfo objects = null;
+		DataInfo info = null;
         try
         {
-			objects = new DataInfo();
+			info = new DataInfo();
 			var dict = Json.Deserialize(strJson) as Dictionary<string, object>;
 			if(dict.ContainsKey(APP_URL))
-				objects.appUrl = ((string)(dict[APP_URL]));
+				info.appUrl = ((string)(dict[APP_URL]));
 			if(dict.ContainsKey(THUMBNAI_URL))
-				objects.thumbnailUrl = (string)(dict[THUMBNAI_URL]);
+				info.thumbnailUrl = (string)(dict[THUMBNAI_URL]);
 			
 			// Facebook share, Twitter share, invite and rate sections are required: a missing one
 			// throws to the outer catch and skips every later section, though the object is still
 			// returned.
-			var ret = (Dictionary<string, object>)(dict[FACEBOOK_SHARE]);
-			if(!ret.ContainsKey(ERROR_CODE)){
-				if(ret.ContainsKey(NAME))
-					objects.facebook_share.name = (string)ret[NAME];
-				if(ret.ContainsKey(CAPTION))
-					objects.facebook_share.caption = (string)ret[CAPTION];
-				if(ret.ContainsKey(DESCRIPTION))
-					objects.facebook_share.description = (string)ret[DESCRIPTION];
-				if(ret.ContainsKey(LINK))
-					objects.facebook_share.link = (string)ret[LINK];
-				if(ret.ContainsKey(PICTURE))
-					objects.facebook_share.picture = (string)ret[PICTURE];
+			var facebookShare = (Dictionary<string, object>)(dict[FACEBOOK_SHARE]);
+			if(!facebookShare.ContainsKey(ERROR_CODE)){
+				if(facebookShare.ContainsKey(NAME))
+					info.facebook_share.name = (string)facebookShare[NAME];
+				if(facebookShare.ContainsKey(CAPTION))
+					info.facebook_share.caption = (string)facebookShare[CAPTION];
+				if(facebookShare.ContainsKey(DESCRIPTION))
+					info.facebook_share.description = (string)facebookShare[DESCRIPTION];
+				if(facebookShare.ContainsKey(LINK))
+					info.facebook_share.link = (string)facebookShare[LINK];
+				if(facebookShare.ContainsKey(PICTURE))
+					info.facebook_share.picture = (string)facebookShare[PICTURE];
 			}
 			
-			var ret1 = (Dictionary<string, object>)(dict[TWITTER_SHARE]);
-			if(!ret1.ContainsKey(ERROR_CODE)){
-				if(ret1.ContainsKey(MESSAGE))
-					objects.twiter_share.message = (string)ret1[MESSAGE];
-				if(ret1.ContainsKey(PICTURE))
-					objects.twiter_share.picture = (string)ret1[PICTURE];
+			var twitterShare = (Dictionary<string, object>)(dict[TWITTER_SHARE]);
+			if(!twitterShare.ContainsKey(ERROR_CODE)){
+				if(twitterShare.ContainsKey(MESSAGE))
+					info.twiter_share.message = (string)twitterShare[MESSAGE];
+				if(twitterShare.ContainsKey(PICTURE))
+					info.twiter_share.picture = (string)twitterShare[PICTURE];
 			}
 			
-			var ret2 = (Dictionary<string, object>)(dict[FACEBOOK_INVITE]);
-			if(!ret2.ContainsKey(ERROR_CODE)){
-				if(ret2.ContainsKey(MESSAGE))
-					objects.facebook_invite.message = (string)ret2[MESSAGE];
+			var facebookInvite = (Dictionary<string, object>)(dict[FACEBOOK_INVITE]);
+			if(!facebookInvite.ContainsKey(ERROR_CODE)){
+				if(facebookInvite.ContainsKey(MESSAGE))
+					info.facebook_invite.message = (string)facebookInvite[MESSAGE];
 					}
 
-			var ret3 = (Dictionary<string, object>)(dict[NUMBER_LEVEL_PASSED_TO_RATE]);
-			if(!ret3.ContainsKey(ERROR_CODE)){
-				if(ret3.ContainsKey(RATE_CONDITION))
-					objects.number_level_passed_to_rate.rate_condition = (string)ret3[RATE_CONDITION];
+			var rateCondition = (Dictionary<string, object>)(dict[NUMBER_LEVEL_PASSED_TO_RATE]);
+			if(!rateCondition.ContainsKey(ERROR_CODE)){
+				if(rateCondition.ContainsKey(RATE_CONDITION))
+					info.number_level_passed_to_rate.rate_condition = (string)rateCondition[RATE_CONDITION];
 					}
 			// Level ad, smart apps, daily reward and ad order are optional and each fails on its
 			// own.
 			try{
-				var ret4 = (Dictionary<string, object>)(dict[LEVEL_ADS]);
-				if(!ret4.ContainsKey(ERROR_CODE)){
-					if(ret4.ContainsKey(LEVEL_ADS_URL))
-						objects.levelAds.url = (string)ret4[LEVEL_ADS_URL];
-					if(ret4.ContainsKey(LEVEL_ADS_IMAGE))
-						objects.levelAds.image = (string)ret4[LEVEL_ADS_IMAGE];
+				var levelAd = (Dictionary<string, object>)(dict[LEVEL_ADS]);
+				if(!levelAd.ContainsKey(ERROR_CODE)){
+					if(levelAd.ContainsKey(LEVEL_ADS_URL))
+						info.levelAds.url = (string)levelAd[LEVEL_ADS_URL];
+					if(levelAd.ContainsKey(LEVEL_ADS_IMAGE))
+						info.levelAds.image = (string)levelAd[LEVEL_ADS_IMAGE];
 				}
 			}catch{}
 
 			try{
-				var ret5 = (Dictionary<string, object> )(dict[SMART_MORE_APPS]);
-				if(!ret5.ContainsKey(ERROR_CODE)){
-					if(ret5.ContainsKey(SMART_MORE_APPS_BIG_ADS)){
-						var ret6 = (Dictionary<string, object>)(ret5[SMART_MORE_APPS_BIG_ADS]);
-						if(!ret6.ContainsKey(ERROR_CODE)){
+				var smartApps = (Dictionary<string, object> )(dict[SMART_MORE_APPS]);
+				if(!smartApps.ContainsKey(ERROR_CODE)){
+					if(smartApps.ContainsKey(SMART_MORE_APPS_BIG_ADS)){
+						var bigAd = (Dictionary<string, object>)(smartApps[SMART_MORE_APPS_BIG_ADS]);
+						if(!bigAd.ContainsKey(ERROR_CODE)){
 							var smartApp1 = new SmartMoreApp();
-							if(ret6.ContainsKey(SMART_MORE_APPS_URL))
-								smartApp1.url = (string)ret6[SMART_MORE_APPS_URL];
-							if(ret6.ContainsKey(SMART_MORE_APPS_IMAGE))
-								smartApp1.image = (string)ret6[SMART_MORE_APPS_IMAGE];
+							if(bigAd.ContainsKey(SMART_MORE_APPS_URL))
+								smartApp1.url = (string)bigAd[SMART_MORE_APPS_URL];
+							if(bigAd.ContainsKey(SMART_MORE_APPS_IMAGE))
+								smartApp1.image = (string)bigAd[SMART_MORE_APPS_IMAGE];
 							
 							// Appends to a shared list without clearing it, so parsing twice
 							// duplicates entries.
 							PelneVia.pelneVia.smartMoreApps.Add(smartApp1);
 						}
 					}
-					if(ret5.ContainsKey(SMART_MORE_APPS_MORE_APPS)){
-						var ret7 = (IList)ret5[SMART_MORE_APPS_MORE_APPS];
-						foreach (Dictionary<string, object> item7 in ret7)
+					if(smartApps.ContainsKey(SMART_MORE_APPS_MORE_APPS)){
+						var moreApps = (IList)smartApps[SMART_MORE_APPS_MORE_APPS];
+						foreach (Dictionary<string, object> moreApp in moreApps)
 						{
-							if(!item7.ContainsKey(ERROR_CODE)){
+							if(!moreApp.ContainsKey(ERROR_CODE)){
 								var smartApp2 = new SmartMoreApp();
-								if(item7.ContainsKey(SMART_MORE_APPS_URL))
-									smartApp2.url = (string)item7[SMART_MORE_APPS_URL];
-								if(item7.ContainsKey(SMART_MORE_APPS_IMAGE))
-									smartApp2.image = (string)item7[SMART_MORE_APPS_IMAGE];
+								if(moreApp.ContainsKey(SMART_MORE_APPS_URL))
+									smartApp2.url = (string)moreApp[SMART_MORE_APPS_URL];
+								if(moreApp.ContainsKey(SMART_MORE_APPS_IMAGE))
+									smartApp2.image = (string)moreApp[SMART_MORE_APPS_IMAGE];
 								
 								PelneVia.pelneVia.smartMoreApps.Add(smartApp2);
 							}
@@ -265,19 +265,19 @@ public class Parse
 			}catch{}
 
 			try{
-				var ret8 = (Dictionary<string, object>)(dict[DAILYREWARD]);
-				if(!ret8.ContainsKey(ERROR_CODE)){
-					if(ret8.ContainsKey(TIME))
-						objects.daily_reward.time = (string)ret8[TIME];
-					if(ret8.ContainsKey(ITEM))
-						objects.daily_reward.item = ret8[ITEM].ToString();
+				var dailyReward = (Dictionary<string, object>)(dict[DAILYREWARD]);
+				if(!dailyReward.ContainsKey(ERROR_CODE)){
+					if(dailyReward.ContainsKey(TIME))
+						info.daily_reward.time = (string)dailyReward[TIME];
+					if(dailyReward.ContainsKey(ITEM))
+						info.daily_reward.item = dailyReward[ITEM].ToString();
 				}
 			}catch{}
 
 			try{
-				var ret9 = (Dictionary<string, object>) (dict[AD_SHOW]);
-				if(!ret9.ContainsKey(ERROR_CODE)){
-					var retBanner = (Dictionary<string, object>)(ret9[BANNER]);
+				var adShow = (Dictionary<string, object>) (dict[AD_SHOW]);
+				if(!adShow.ContainsKey(ERROR_CODE)){
+					var retBanner = (Dictionary<string, object>)(adShow[BANNER]);
 					if (!retBanner.ContainsKey(ERROR_CODE)) {
 						if(retBanner.ContainsKey(ADMOB)){
 							// MiniJSON yields long for integer literals; a float or string here
@@ -297,11 +297,11 @@ public class Parse
 						// Sorting only matters with two entries; a lower index comes first, e.g.
 						// admob 2 and facebook 1 put facebook first.
 						if(PelneVia.pelneVia.lstBanner.Count == 2){
-							PelneVia.pelneVia.lstBanner.Sort(delegate(AdShow ob1, AdShow ob2) { return ob1.index.CompareTo(ob2.index); } );
+							PelneVia.pelneVia.lstBanner.Sort(delegate(AdShow a, AdShow b) { return a.index.CompareTo(b.index); } );
 						}
 					}
 
-					var retFullScreen = (Dictionary<string, object>)(ret9[FULLSCREEN]);
+					var retFullScreen = (Dictionary<string, object>)(adShow[FULLSCREEN]);
 					if(!retFullScreen.ContainsKey(ERROR_CODE)){
 						if(retFullScreen.ContainsKey(ADMOB)){
 							long index = (long)(retFullScreen[ADMOB]);
@@ -316,7 +316,7 @@ public class Parse
 							}
 						}
 						if(PelneVia.pelneVia.lstFullScreen.Count == 2){
-							PelneVia.pelneVia.lstFullScreen.Sort(delegate(AdShow ob1, AdShow ob2) { return ob1.index.CompareTo(ob2.index); } );
+							PelneVia.pelneVia.lstFullScreen.Sort(delegate(AdShow a, AdShow b) { return a.index.CompareTo(b.index); } );
 						}
 					}
 				}
@@ -328,7 +328,7 @@ public class Parse
 
         }
 
-        return objects;
+        return info;
     }
 
 	/// <summary>
