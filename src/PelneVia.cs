@@ -335,11 +335,11 @@ public class PelneVia : MonoBehaviour
                 // the list's range.
                 if (indexBanner > lstBanner.Count - 1)
                     indexBanner = 0;
-                if (lstBanner[indexBanner].name.Equals("admob"))
+                if (lstBanner[indexBanner].name.Equals(Parse.ADMOB))
                 {
                     RequestBannerAdmob();
                 }
-                else if (lstBanner[indexBanner].name.Equals("facebook"))
+                else if (lstBanner[indexBanner].name.Equals(Parse.FACEBOOK))
                 {
                     RequestBannerFB();
                 }
@@ -482,7 +482,7 @@ public class PelneVia : MonoBehaviour
             // as in RequestBanner. An empty list throws, and the catch below logs it.
             if (indexBanner > lstBanner.Count - 1)
                 indexBanner = 0;
-            if (lstBanner[indexBanner].name.Equals("admob"))
+            if (lstBanner[indexBanner].name.Equals(Parse.ADMOB))
             {
                 if (banner != null && banner.IsLoaded)
                 {
@@ -501,7 +501,7 @@ public class PelneVia : MonoBehaviour
                     RequestBanner();
                 }
             }
-            else if (lstBanner[indexBanner].name.Equals("facebook"))
+            else if (lstBanner[indexBanner].name.Equals(Parse.FACEBOOK))
             {
                 // A Facebook banner shows itself when it loads, so a new request is made only if
                 // none is active. DestroyBannerFB clears this flag.
@@ -563,11 +563,11 @@ public class PelneVia : MonoBehaviour
             {
                 if (indexFullScreen > lstFullScreen.Count - 1)
                     indexFullScreen = 0;
-                if (lstFullScreen[indexFullScreen].name.Equals("admob"))
+                if (lstFullScreen[indexFullScreen].name.Equals(Parse.ADMOB))
                 {
                     GoogleMobileAd.LoadInterstitialAd();
                 }
-                else if (lstFullScreen[indexFullScreen].name.Equals("facebook"))
+                else if (lstFullScreen[indexFullScreen].name.Equals(Parse.FACEBOOK))
                 {
                     RequestInterstitialFB();
                 }
