@@ -571,28 +571,28 @@ namespace cookiestar
 				return false;	
 			}
 			Cookie[,] wrapMatrix = CloneToWrapMatrix (items);
-			int resultLeft = -1, resultRight = 1, dauVao = -1, dauRa = 1;
+			int upOffset = -1, downOffset = 1, leftOffset = -1, rightOffset = 1;
 			// Walks up and then down while the neighbour is unselected and has the same tag. Both
 			// offsets end one step past the run.
-			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2+resultLeft,colIndex+2].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2+resultLeft,colIndex+2].GetGameObjectTagName())){
-				resultLeft--;
+			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2+upOffset,colIndex+2].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2+upOffset,colIndex+2].GetGameObjectTagName())){
+				upOffset--;
 			}
-			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2+resultRight,colIndex+2].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2+resultRight,colIndex+2].GetGameObjectTagName())){
-				resultRight++;
+			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2+downOffset,colIndex+2].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2+downOffset,colIndex+2].GetGameObjectTagName())){
+				downOffset++;
 			}
 				// Run length is the span between the stop points minus one. Example: two matches
 				// above and none below stop at -3 and 1, giving 1 - (-3) - 1 = 3.
-				int row = resultRight - resultLeft - 1;
+				int verticalRun = downOffset - upOffset - 1;
 
 			// The same walk done horizontally.
-			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2,colIndex+2 + dauVao].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2,colIndex+2 + dauVao].GetGameObjectTagName())){
-				dauVao--;
+			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2,colIndex+2 + leftOffset].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2,colIndex+2 + leftOffset].GetGameObjectTagName())){
+				leftOffset--;
 			}
-			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2,colIndex+2 + dauRa].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2,colIndex+2 + dauRa].GetGameObjectTagName())){
-				dauRa++;
+			while(wrapMatrix[rowIndex+2,colIndex+2].GetCanEat() && !wrapMatrix[rowIndex+2,colIndex+2].GetSelected() && !wrapMatrix[rowIndex+2,colIndex+2 + rightOffset].GetSelected () && wrapMatrix[rowIndex+2,colIndex+2].GetGameObjectTagName().Equals(wrapMatrix[rowIndex+2,colIndex+2 + rightOffset].GetGameObjectTagName())){
+				rightOffset++;
 			}
-			int col = dauRa - dauVao - 1;
-			if (row >= 3 || col >= 3) {
+			int horizontalRun = rightOffset - leftOffset - 1;
+			if (verticalRun >= 3 || horizontalRun >= 3) {
 				return true;
 			}
 			return false;
