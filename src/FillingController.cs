@@ -123,7 +123,7 @@ public class FillingController : MonoBehaviour {
 		float distanceMax = 0f;
 		try {
 			for(int j = 0; j < InitGamePlay.col; j++) {
-				int numberVacancy = 0;
+				int spawnedCount = 0;
 				float distance = 0f;
 				for(int i = InitGamePlay.row - 1; i >= 0; i--) {
 					// Selected cells are cleared gaps, while vacancy cells are holes in the map
@@ -167,12 +167,12 @@ public class FillingController : MonoBehaviour {
 							if(!checkHasGameObject) {
 								Vector3 currentPos = ItemEventHandler.itemMatrix[i, j].GetLocalPostion();
 								// New pieces spawn above the board. The y value reduces to row +
-								// numberVacancy, so with 9 rows the first new piece in a column
-								// starts at y = 9 and the next at y = 10. Because the scan runs
+								// spawnedCount, so with 8 rows the first new piece in a column
+								// starts at y = 8 and the next at y = 9. Because the scan runs
 								// bottom-up, the lowest gap gets the lowest spawn and pieces keep
 								// their order while falling.
-								Vector3 position = new Vector3(j, (InitGamePlay.row - 1 - i + (InitGamePlay.row - (InitGamePlay.row - 1 - i) + numberVacancy)), 0f);
-								numberVacancy++;
+								Vector3 position = new Vector3(j, (InitGamePlay.row - 1 - i + (InitGamePlay.row - (InitGamePlay.row - 1 - i) + spawnedCount)), 0f);
+								spawnedCount++;
 								distance = Mathf.Abs(position.y - currentPos.y);
 								if(distance > distanceMax) {
 									distanceMax = distance;
@@ -544,12 +544,12 @@ public class FillingController : MonoBehaviour {
 	private IEnumerator FallingItem(Cookie item, Vector3 position, float speed, float epsilon) {
 		GameObject obj = item.GetGameObject();
 		if(obj != null) {
-			int xIndex = InitGamePlay.row - 1 - Mathf.RoundToInt(item.GetLocalPostion().y);
-			int yIndex = Mathf.RoundToInt(item.GetLocalPostion().x);
+			int rowIndex = InitGamePlay.row - 1 - Mathf.RoundToInt(item.GetLocalPostion().y);
+			int colIndex = Mathf.RoundToInt(item.GetLocalPostion().x);
 			yield return StartCoroutine(ItemHandler.MoveItemBySpeed(item, position, speed, epsilon));
 			if(ItemEventHandler.hasZiczac) {
-				if(!(RightZiczac(ItemEventHandler.itemMatrix, xIndex, yIndex) ||
-				LeftZiczac(ItemEventHandler.itemMatrix, xIndex, yIndex))) {
+				if(!(RightZiczac(ItemEventHandler.itemMatrix, rowIndex, colIndex) ||
+				LeftZiczac(ItemEventHandler.itemMatrix, rowIndex, colIndex))) {
 					// The bounce squashes the piece to bounceScale while dipping 0.1 below the
 					// target, then restores it, each half taking bounceTime / 2 = 0.1 s. Scaling
 					// runs alongside and only the move is awaited.
