@@ -26,12 +26,12 @@ public class CellEventHandler : MonoBehaviour
             if (cellMatrix[rowIndex, colIndex].GetCellType().Equals(Cell.plate))
             {
                 cellMatrix[rowIndex, colIndex].SetCellType(Cell.normal);
-                // The parity selects one of two tile variants. For row 1, column 2 with 9 columns:
-                // 1·10 + 2 + 1 = 13, which gives variant 1.
-                int cellTemp = rowIndex * (InitGamePlay.col + 1) + colIndex + 1;
-                GameObject gameObject = InitGamePlay.initGamePlay.CreateCell(cellTemp % 2,
+                // The parity selects one of two tile variants. For row 1, column 2 with 8 columns:
+                // 1·9 + 2 + 1 = 12, which gives variant 0.
+                int bgType = rowIndex * (InitGamePlay.col + 1) + colIndex + 1;
+                GameObject cellObj = InitGamePlay.initGamePlay.CreateCell(bgType % 2,
                     cellMatrix[rowIndex, colIndex].GetGameObject().transform.localPosition);
-                Cell cell = new Cell(gameObject, Cell.normal);
+                Cell cell = new Cell(cellObj, Cell.normal);
                 cell.GetGameObject().GetComponent<Renderer>().enabled = false;
                 // The old cell is passed before its slot is replaced, so the coroutine animates
                 // the plate object, not the new cell.
@@ -40,9 +40,9 @@ public class CellEventHandler : MonoBehaviour
             } else if (cellMatrix[rowIndex, colIndex].GetCellType().Equals(Cell.platex2))
             {
                 cellMatrix[rowIndex, colIndex].SetCellType(Cell.plate);
-                GameObject gameObject = InitGamePlay.initGamePlay.CreateCell(InitGamePlay.PLATE_INDEX,
+                GameObject cellObj = InitGamePlay.initGamePlay.CreateCell(InitGamePlay.PLATE_INDEX,
                     cellMatrix[rowIndex, colIndex].GetGameObject().transform.localPosition);
-                Cell cell = new Cell(gameObject, Cell.plate);
+                Cell cell = new Cell(cellObj, Cell.plate);
                 StartCoroutine(RemovePlate(cellMatrix[rowIndex, colIndex], InitGamePlay.PLATEX2_INDEX, removeDuration, fireMagic));
                 cellMatrix[rowIndex, colIndex] = cell;
             }
