@@ -1357,10 +1357,10 @@ public class EatHandler : MonoBehaviour {
 
 			// The start and end may come in either order; both are included. Start 5 and end 3
 			// clear board rows 3 to 5.
-			int pointerVal = (row_end > row_start) ? row_start : row_end;
-			int loop = (row_end >= row_start) ? row_end : row_start;
+			int firstRow = (row_end > row_start) ? row_start : row_end;
+			int lastRow = (row_end >= row_start) ? row_end : row_start;
 		
-			for (int i = pointerVal + 2; i <= loop + 2; i++) {
+			for (int i = firstRow + 2; i <= lastRow + 2; i++) {
 				//Eat All item in horizontal item
 				for (int j = 2; j < col_count - 2; j++) {
 					tmpItems = EatItem (tmpItems, i, j,false);					
@@ -1387,11 +1387,11 @@ public class EatHandler : MonoBehaviour {
 			int row_count = tmpItems.GetLength (0);
 
 			// Same ordering as the row version, but applied along the second index.
-			int pointerVal = (col_end > col_start) ? col_start : col_end;
-			int loop = (col_end >= col_start) ? col_end : col_start;
+			int firstCol = (col_end > col_start) ? col_start : col_end;
+			int lastCol = (col_end >= col_start) ? col_end : col_start;
 
 
-			for (int i = pointerVal + 2; i <= loop + 2; i++) {
+			for (int i = firstCol + 2; i <= lastCol + 2; i++) {
 				//Eat All item in vertical item
 				for (int j = 2; j < row_count - 2; j++) {
 					tmpItems = EatItem (tmpItems,j,i,false);
