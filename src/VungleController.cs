@@ -89,22 +89,22 @@ public class VungleController : MonoBehaviour
     {
         // The old total is kept so the labels can count up from it while the saved value already
         // holds the new total.
-        int def = FreeCoinHandler.cart.coin;
+        int oldCoin = FreeCoinHandler.cart.coin;
         FreeCoinHandler.cart.coin += coin;
         FreeCoinHandler.SaveDataToPlayerPref(FreeCoinHandler.cart);
 
         // Expects at least three labels in CoinText; fewer throws an index error.
-        CoinText[0].text = def.ToString();
-        CoinText[1].text = def.ToString();
-        CoinText[2].text = def.ToString();
-        StartCoroutine(IEIncCoins(coin, def));
+        CoinText[0].text = oldCoin.ToString();
+        CoinText[1].text = oldCoin.ToString();
+        CoinText[2].text = oldCoin.ToString();
+        StartCoroutine(IEIncCoins(coin, oldCoin));
     }
 
     public void MinusCoin(int coin)
     {
-        int def = PlayerPrefs.GetInt("coin", 0);
-        def -= coin;
-        PlayerPrefs.SetInt("coin", def);
+        int savedCoin = PlayerPrefs.GetInt("coin", 0);
+        savedCoin -= coin;
+        PlayerPrefs.SetInt("coin", savedCoin);
     }
 
     //Interpolation Coin
