@@ -652,10 +652,10 @@ public class ItemEventHandler : MonoBehaviour {
 
 				// The effect origin is the centre of the 2x2 block: the midpoint of the midpoints
 				// of its two rows.
-				Vector3 mid_row = Common.MidPoint(itemMatrix[row_start, col_start].GetLocalPostion(), itemMatrix[row_start, col_end].GetLocalPostion());
-				Vector3 mid_col = Common.MidPoint(itemMatrix[row_end, col_start].GetLocalPostion(), itemMatrix[row_end, col_end].GetLocalPostion());
+				Vector3 mid_start = Common.MidPoint(itemMatrix[row_start, col_start].GetLocalPostion(), itemMatrix[row_start, col_end].GetLocalPostion());
+				Vector3 mid_end = Common.MidPoint(itemMatrix[row_end, col_start].GetLocalPostion(), itemMatrix[row_end, col_end].GetLocalPostion());
 
-				Vector3 middle = Common.MidPoint(mid_row, mid_col);
+				Vector3 middle = Common.MidPoint(mid_start, mid_end);
 
 				// type is always 0 here.
 				StartCoroutine(fireController.FireCombineBoomThunder (a, b, type, middle, explodeThunderDuration));
