@@ -17,8 +17,7 @@ public class ActionHandler : MonoBehaviour {
 
 	private float playTime;
 	/// <summary>
-	/// Added to the level time and also used as a divisor in the gift animation: with moveDuration
-	/// 6 the gift waits 6/30 = 0.2 s, then moves for 29·6/30 = 5.8 s, 6 s in total.
+	/// Added to the level time.
 	/// </summary>
 	private const float timeExtra = 30f;
 	private float epsilon = 0.1f;
@@ -122,9 +121,11 @@ public class ActionHandler : MonoBehaviour {
 			Animator animator = obj.GetComponent<Animator> ();
 			if (animator != null) {
 				animator.SetBool ("isRotate", true);
-				yield return new WaitForSeconds (moveDuration / timeExtra);
+				// The move time is split 1/30 wait plus 29/30 flight: with moveDuration 6 the gift
+				// waits 0.2 s, then moves for 5.8 s.
+				yield return new WaitForSeconds (moveDuration / 30f);
 				StartCoroutine (cookiestar.Common.ScaleLocalObject (obj, moveGiftScale, moveDuration / 2, epsilon));
-				yield return StartCoroutine (cookiestar.Common.MoveObject (obj, scoreObject.transform.position, (29.0f * moveDuration) / timeExtra	, epsilon));
+				yield return StartCoroutine (cookiestar.Common.MoveObject (obj, scoreObject.transform.position, (29.0f * moveDuration) / 30f	, epsilon));
 				
 				// Score is added only when the gift has an Animator.
 				score += scoreEachGift;
