@@ -418,7 +418,7 @@ public class EatHandler : MonoBehaviour {
 											tmpItems[r,c+v].DisableSelect(true);
 										}
 										else if (tmpItems [r, c + v].GetItemType ().Equals (Cookie.normal)) {
-											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, mPoint_v,tmpItems [r, mPoint_v].GetLocalPostion(), (Mathf.Abs(mPoint_v - (c + v)) / (float)InitGamePlay.row)));
+											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, mPoint_v,tmpItems [r, mPoint_v].GetLocalPostion(), (Mathf.Abs(mPoint_v - (c + v)) / (float)InitGamePlay.col)));
 											tmpItems = ExplodeLockedPartner(tmpItems,r,c+v,ItemEventHandler.fireMagic);
 											cellEventHandler.RemoveCell (r - 2, (c + v) - 2, ItemEventHandler.fireMagic);
 											tmpItems [r, c + v].SetSelected (true);
@@ -457,7 +457,7 @@ public class EatHandler : MonoBehaviour {
 											tmpItems [r, c + v].DisableSelect (true);
 										
 										} else if (tmpItems [r, c + v].GetItemType ().Equals (Cookie.normal)) {
-											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, c,tmpItems [r, c].GetLocalPostion(), (Mathf.Abs(c - (c + v)) / (float)InitGamePlay.row)));
+											StartCoroutine (MoveAndMerge (tmpItems [r, c + v], r, c,tmpItems [r, c].GetLocalPostion(), (Mathf.Abs(c - (c + v)) / (float)InitGamePlay.col)));
 											tmpItems = ExplodeLockedPartner(tmpItems,r,c+v,ItemEventHandler.fireMagic);
 											cellEventHandler.RemoveCell (r - 2, (c + v) - 2, ItemEventHandler.fireMagic);
 											tmpItems [r, c + v].SetSelected (true);
@@ -594,7 +594,7 @@ public class EatHandler : MonoBehaviour {
 											tmpItems[mPoint_h,c+h].DisableSelect(true);
 										}
 										else if (tmpItems [mPoint_h, c + h].GetItemType ().Equals (Cookie.normal)) {
-											StartCoroutine (MoveAndMerge (tmpItems [mPoint_h, c + h], mPoint_h, c,tmpItems [mPoint_h, c].GetLocalPostion(), (Mathf.Abs(c - (c + h)) / (float)InitGamePlay.row)));
+											StartCoroutine (MoveAndMerge (tmpItems [mPoint_h, c + h], mPoint_h, c,tmpItems [mPoint_h, c].GetLocalPostion(), (Mathf.Abs(c - (c + h)) / (float)InitGamePlay.col)));
 											tmpItems = ExplodeLockedPartner(tmpItems,mPoint_h,c+h,ItemEventHandler.fireMagic);
 											cellEventHandler.RemoveCell (mPoint_h - 2, (c + h) - 2,ItemEventHandler.fireMagic);
 											tmpItems [mPoint_h, c + h].SetSelected (true);
