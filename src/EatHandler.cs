@@ -90,8 +90,8 @@ public class EatHandler : MonoBehaviour {
 
 						else if(tmpItems[r,colIndex+2].GetItemType().Equals(Cookie.normal)){
 							// The slide time is the distance in cells divided by the board size,
-							// so farther pieces take longer. With a board of 9 rows, a piece 3
-							// cells away moves for 3 / 9, about 0.33.
+							// so farther pieces take longer. With a board of 8 rows, a piece 3
+							// cells away moves for 3 / 8, about 0.38.
 							StartCoroutine (MoveAndMerge (tmpItems [r, colIndex+2], r, colIndex + 2,tmpItems [rowIndex+2, colIndex+2].GetLocalPostion(),(Mathf.Abs(r - (rowIndex+2)) / (float)InitGamePlay.row)));
 							tmpItems = ExplodeLockedPartner(tmpItems,r,colIndex+2,ItemEventHandler.fireMagic);
 							// RemoveCell takes board coordinates, so the padding offset of 2 is

@@ -213,7 +213,7 @@ public class FillingController : MonoBehaviour {
 				GamePlayController.isPlay = false;
 			}
 		}
-		// Waits for the longest fall. With distanceMax 3 and 9 rows this is 4/9 of fillingTime.
+		// Waits for the longest fall. With distanceMax 3 and 8 rows this is 4/8 of fillingTime.
 		yield return new WaitForSeconds((distanceMax + 1f) * ItemEventHandler.fillingTime / InitGamePlay.row);
 		// ZiczacFillItemMatrix ends by starting FillItemMatrix again, so straight filling and
 		// diagonal sliding alternate until no piece has an empty playable cell diagonally below

@@ -360,8 +360,8 @@ public class ItemEventHandler : MonoBehaviour {
 		if (checkValid == true)
 		{
 			// Cells live at integer local positions with y growing upward, while matrix rows grow
-			// downward, so the row index is row - 1 - y. For example, with row = 9, a piece at
-			// local y = 0 sits in matrix row 8. The matrix is swapped here, before any piece
+			// downward, so the row index is row - 1 - y. For example, with row = 8, a piece at
+			// local y = 0 sits in matrix row 7. The matrix is swapped here, before any piece
 			// moves, so every check below sees the board as it would be after the swap.
 			Cookie tmpItem = itemMatrix [InitGamePlay.row - 1 - Mathf.RoundToInt (localPosa.y), Mathf.RoundToInt (localPosa.x)];
 			itemMatrix [InitGamePlay.row - 1 - Mathf.RoundToInt (localPosa.y), Mathf.RoundToInt (localPosa.x)] = itemMatrix [InitGamePlay.row - 1 - Mathf.RoundToInt (localPosb.y), Mathf.RoundToInt (localPosb.x)];
@@ -634,7 +634,7 @@ public class ItemEventHandler : MonoBehaviour {
 				if (Mathf.RoundToInt (localPosa.y) == Mathf.RoundToInt (localPosb.y))
 				{
 					// Start and end follow drag direction, so start can be greater than end. For
-					// example, with row = 9 and a.y = 3, row_start = 5 and row_end = 4. On the top
+					// example, with row = 8 and a.y = 3, row_start = 4 and row_end = 3. On the top
 					// row, y-1 is used instead of y+1.
 					col_start = Mathf.RoundToInt (localPosa.x);
 					col_end = Mathf.RoundToInt (localPosb.x);

@@ -87,7 +87,7 @@ public class ScoreHandler : MonoBehaviour {
 
 	IEnumerator HandleBonusScore(Cookie item, int bonus) {
 		// Local y counts up from the bottom, but scoreMatrix rows count down from the top. With
-		// row = 9, a piece at y = 0 maps to row 8. A position outside the grid throws here.
+		// row = 8, a piece at y = 0 maps to row 7. A position outside the grid throws here.
 		int rowIndex = InitGamePlay.row - 1 - Mathf.RoundToInt(item.GetLocalPostion().y);
 		int colIndex = Mathf.RoundToInt(item.GetLocalPostion().x);
 		scoreMatrix[rowIndex,colIndex].SetActive(true);

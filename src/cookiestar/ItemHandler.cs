@@ -115,7 +115,7 @@ namespace cookiestar
                     Cookie item = list[index];
                     list.RemoveAt(index);
 					// Maps a piece's local position back to an array index, with y counting up
-					// from the bottom row. With InitGamePlay.row = 9, a piece at (3, 8) maps to
+					// from the bottom row. With InitGamePlay.row = 8, a piece at (3, 7) maps to
 					// [0, 3].
 					items [InitGamePlay.row - 1 - (int)Mathf.Round(item.GetLocalPostion().y), (int)Mathf.Round(item.GetLocalPostion().x)].SetSelected (true);
                 }
