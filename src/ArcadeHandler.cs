@@ -320,7 +320,7 @@ public class ArcadeHandler : MonoBehaviour
             {
                 cookieStarObject.SetActive(false);
                 
-                GameObject finishObj = Instantiate(finishPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject finishObj = Instantiate(finishPrefab, InitGamePlay.eVector, Quaternion.identity) as GameObject;
                 if (finishObj != null)
                 {
                     finishObj.transform.SetParent(targetRemainTxt.transform);

@@ -678,7 +678,7 @@ public class InitGamePlay : MonoBehaviour
         {
             for (int j = 0; j < ItemEventHandler.numberItemEachType; j++)
             {
-                GameObject obj = CloneItem(typePrefabs[i], new Vector3(0f, 0f, 0f));
+                GameObject obj = CloneItem(typePrefabs[i], eVector);
                 AddToPool(obj);
             }
         }
@@ -709,8 +709,7 @@ public class InitGamePlay : MonoBehaviour
                 {
                     // A cookie star does not count toward the next special.
                     countItemToCreateSpecial -= 1;
-                    GameObject cookieStar = CloneItem(cookieStarPrefab, new Vector3(0f, 0f, 0f));
-                    return cookieStar;
+                    return CloneItem(cookieStarPrefab, eVector);
                 }
                 if (!GamePlayController.isWin && countItemToCreateSpecial % numberToCreateSpecial == 0)
                 {
@@ -774,8 +773,7 @@ public class InitGamePlay : MonoBehaviour
         try
         {
             int itemType = UnityEngine.Random.Range(0, levelConf.typeCakeNumber);
-            GameObject obj = CreateNormalItem(itemType, eVector);
-            return obj;
+            return CreateNormalItem(itemType, eVector);
 
         }
         catch (Exception e)
@@ -790,8 +788,7 @@ public class InitGamePlay : MonoBehaviour
         // types and 3 specials pick indices 0..14. An index out of range throws, and GetItemToFill
         // returns null.
         int specialID = UnityEngine.Random.Range(0, levelConf.typeCakeNumber * specialNumber);
-        GameObject obj = CloneItem(specialPrefabs[specialID], new Vector3(0f, 0f, 0f));
-        return obj;
+        return CloneItem(specialPrefabs[specialID], eVector);
     }
 
     // Set time animation for special item in hint

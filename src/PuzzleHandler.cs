@@ -148,7 +148,7 @@ public class PuzzleHandler : MonoBehaviour {
         if (0 <= indexType && indexType < targetPrefabs.Length)
         {
             GameObject type = (GameObject)Instantiate(targetPrefabs[indexType],
-                new Vector3(0,0,0),
+                InitGamePlay.eVector,
                  Quaternion.identity);
 
             type.transform.SetParent(targetBg.transform);
@@ -418,7 +418,7 @@ public class PuzzleHandler : MonoBehaviour {
                         collectObj.transform.parent.GetChild(1).gameObject.SetActive(false);
 
                         GameObject finishObj = (GameObject)Instantiate(finishPrefab,
-                                                                       new Vector3(0, 0, 0),
+                                                                       InitGamePlay.eVector,
                                                                        Quaternion.identity);
                         if (finishObj != null)
                         {
@@ -459,7 +459,7 @@ public class PuzzleHandler : MonoBehaviour {
                         collectObj.transform.parent.GetChild(1).gameObject.SetActive(false);
 
                         GameObject finishObj = (GameObject)Instantiate(finishPrefab,
-                                                                       new Vector3(0, 0, 0),
+                                                                       InitGamePlay.eVector,
                                                                        Quaternion.identity);
                         if (finishObj != null)
                         {
