@@ -234,7 +234,7 @@ public class ArcadeHandler : MonoBehaviour
 
         for (int i = 0; i < bottoms.Count; i++)
         {
-            if (ItemEventHandler.itemMatrix[(int) Mathf.RoundToInt(bottoms[i].x), (int) Mathf.RoundToInt(bottoms[i].y)]
+            if (ItemEventHandler.itemMatrix[Mathf.RoundToInt(bottoms[i].x), Mathf.RoundToInt(bottoms[i].y)]
                 .GetItemType().Equals(Cookie.cookie))
             {
                 Debug.Log("Co Cookie Star o day !!!!!!!!!!!");

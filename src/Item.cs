@@ -72,7 +72,7 @@ public class Item : MonoBehaviour
 	/// <returns>The image.</returns>
 	private IEnumerator LoadImage(){
 		string URL = item.thumbnailUrl;
-		if ((int)URL.LastIndexOf ('.') == 4)
+		if (URL.LastIndexOf ('.') == 4)
 			URL = string.Empty;
 		www = new WWW (URL);
 		yield return www;
@@ -101,8 +101,7 @@ public class Item : MonoBehaviour
 	private string getLimit(string input,int limit){
 		// A string of exactly the limit length also gets "...", so 15 characters become 18.
 		if (input.Length >= limit) {
-			int count = limit;
-			return input.Substring (0, count) + "...";
+			return input.Substring (0, limit) + "...";
 		}
 		return  input;
 	}
