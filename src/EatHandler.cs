@@ -144,8 +144,7 @@ public class EatHandler : MonoBehaviour {
 				tmpItems [rowIndex + 2, colIndex + 2].SetCreated (Cookie.boom);
 				// SetCreated only records which special piece to build; CreateMergedItem builds it
 				// and gives back a new Cookie, which must be written back into the matrix.
-				Cookie merged_item = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
-				tmpItems [rowIndex + 2, colIndex + 2] = merged_item;
+				tmpItems [rowIndex + 2, colIndex + 2] = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
 
 			} else if (h_length >= 3 && v_lenght < 3) {
 				//Horizontal Chain Only
@@ -208,8 +207,7 @@ public class EatHandler : MonoBehaviour {
 						//Magic At MergePoint
 						tmpItems [rowIndex+ 2, colIndex + 2].SetCreated (Cookie.magic);
 					}
-					Cookie merged_item = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
-					tmpItems [rowIndex + 2, colIndex + 2] = merged_item;
+					tmpItems [rowIndex + 2, colIndex + 2] = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
 				}
 			} else if (h_length < 3 && v_lenght >= 3) {
 				//Vertical Chain only
@@ -268,8 +266,7 @@ public class EatHandler : MonoBehaviour {
 						tmpItems [rowIndex + 2, colIndex + 2].SetCreated (Cookie.magic);
 					}
 
-					Cookie merged_item = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
-					tmpItems [rowIndex + 2, colIndex + 2] = merged_item;
+					tmpItems [rowIndex + 2, colIndex + 2] = CreateMergedItem (tmpItems [rowIndex + 2, colIndex + 2], rowIndex + 2, colIndex + 2);
 				}
 
 			}
@@ -437,8 +434,7 @@ public class EatHandler : MonoBehaviour {
 									tmpItems = EatItem (tmpItems, r, mPoint_v,ItemEventHandler.fireMagic);
 								}
 								tmpItems [r, mPoint_v].SetCreated (Cookie.boom);
-								Cookie merged_item = CreateMergedItem (tmpItems [r, mPoint_v], r, mPoint_v);
-								tmpItems [r, mPoint_v] = merged_item;
+								tmpItems [r, mPoint_v] = CreateMergedItem (tmpItems [r, mPoint_v], r, mPoint_v);
 					
 							} else if (v_length >= 4) {
 						
@@ -484,8 +480,7 @@ public class EatHandler : MonoBehaviour {
 									tmpItems [r, c].SetCreated (Cookie.magic);
 								}
 
-								Cookie merged_item = CreateMergedItem (tmpItems [r, c], r, c);
-								tmpItems [r, c] = merged_item;	
+								tmpItems [r, c] = CreateMergedItem (tmpItems [r, c], r, c);
 
 							} else {
 								//Chain Three Of Vertical Item
@@ -635,8 +630,7 @@ public class EatHandler : MonoBehaviour {
 
 
 								tmpItems [mPoint_h, c].SetCreated (Cookie.boom);
-								Cookie merged_item = CreateMergedItem (tmpItems [mPoint_h, c], mPoint_h, c);
-								tmpItems [mPoint_h, c] = merged_item;
+								tmpItems [mPoint_h, c] = CreateMergedItem (tmpItems [mPoint_h, c], mPoint_h, c);
 					
 							} else if (v_length >= 4) {
 						
@@ -681,8 +675,7 @@ public class EatHandler : MonoBehaviour {
 									tmpItems [r, c].SetCreated (Cookie.h_thunder);
 								}
 
-								Cookie merged_item = CreateMergedItem (tmpItems [r, c], r, c);
-								tmpItems [r, c] = merged_item;	
+								tmpItems [r, c] = CreateMergedItem (tmpItems [r, c], r, c);
 
 							} else {
 								//Chain Three Of Vertical Item

@@ -21,8 +21,7 @@ namespace cookiestar
                 // The path is relative to a Resources folder, without extension. A missing file
                 // returns null, and an asset of another type throws InvalidCastException, which is
                 // caught here.
-                TextAsset fileContent = (TextAsset)Resources.Load(fileName);
-                return fileContent;
+                return (TextAsset)Resources.Load(fileName);
             } catch (Exception e)
             {
                 Debug.Log("Errors In GetFileAsset");
