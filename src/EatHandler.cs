@@ -514,8 +514,6 @@ public class EatHandler : MonoBehaviour {
 				for (int r = 2; r < row_count + 2; r++) {
 					if (tmpItems [r, c].GetCanEat ()) {
 					
-						int left_oppisite = 0;
-						int right_oppisite = 0;
 						int mPoint_h = r;
 
 
@@ -530,8 +528,8 @@ public class EatHandler : MonoBehaviour {
 
 						int h_top = 1;
 						int h_bottom = 0;
-						int right_oppisite_tmp = 0;
-						int left_oppisite_tmp = 0;
+						int cross_length = 0;
+						int cross_start = 0;
 
 						if (v_length >= 3) {
 
@@ -547,9 +545,9 @@ public class EatHandler : MonoBehaviour {
 								}
 								// This first keeps the longest one-sided reach with its row; the check
 								// after it replaces it when the full two-sided length is longer.
-								if (h_top > right_oppisite_tmp) {
-									right_oppisite_tmp = h_top;
-									left_oppisite_tmp = h_bottom;
+								if (h_top > cross_length) {
+									cross_length = h_top;
+									cross_start = h_bottom;
 									mPoint_h = r + hc;
 								}
 
@@ -559,11 +557,11 @@ public class EatHandler : MonoBehaviour {
 								}
 
 								// h_top - h_bottom is the length of the crossing run.
-								// left_oppisite_tmp keeps its first offset and mPoint_h keeps the
+								// cross_start keeps its first offset and mPoint_h keeps the
 								// row where it crosses.
-								if (h_top - h_bottom > right_oppisite_tmp) {
-									right_oppisite_tmp = h_top - h_bottom;
-									left_oppisite_tmp = h_bottom;
+								if (h_top - h_bottom > cross_length) {
+									cross_length = h_top - h_bottom;
+									cross_start = h_bottom;
 									mPoint_h = r + hc;
 
 								}
@@ -574,12 +572,10 @@ public class EatHandler : MonoBehaviour {
 							}
 
 
-							right_oppisite = right_oppisite_tmp;
-							left_oppisite = left_oppisite_tmp;
 
-							if (right_oppisite >= 3) {
+							if (cross_length >= 3) {
 								//MoveAndMerger at horizontal item
-								for (int h = left_oppisite; h < right_oppisite + left_oppisite; h++) {
+								for (int h = cross_start; h < cross_length + cross_start; h++) {
 									if (!tmpItems [mPoint_h, c + h].GetSelected () && h != 0) {
 
 										if(CheckIsCollectType(tmpItems[mPoint_h,c+h])){
