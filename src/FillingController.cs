@@ -223,7 +223,7 @@ public class FillingController : MonoBehaviour {
 		}
 		else {
 			// Lets the 0.2 s bounce finish before the board is checked for chains.
-			yield return new WaitForSeconds(1f * bounceTime);
+			yield return new WaitForSeconds(bounceTime);
 			if(ItemHandler.CheckHasValidChain(ItemEventHandler.itemMatrix)) {
 				SupportController.support.ResetSuggestion();
 				SoundController.sound.MatchSwap();

@@ -76,7 +76,6 @@ public class ItemEventHandler : MonoBehaviour {
 		swapQueue = 0;
 		filling = false;
 		hasZiczac = false;
-		filling = false;
 		fireMagic = false;
 		explodeBoomQueue = 0;
 		reseting = false;

@@ -21,9 +21,7 @@ namespace cookiestar
             {
                
                 items = ResetMatrix(cells,items);
-                if (!reset) {
-                    reset = true;
-                }
+                reset = true;
             }
 			if (reset) {
 				return items;

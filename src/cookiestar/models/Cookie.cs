@@ -254,22 +254,22 @@ namespace cookiestar.models
 		
 		public bool CheckHorizontalThunder ()
 		{
-			return type.Equals (Cookie.h_thunder) ? true : false;
+			return type.Equals (Cookie.h_thunder);
 		}
 		
 		public bool CheckVerticalThunder ()
 		{
-			return type.Equals (Cookie.v_thunder) ? true : false;
+			return type.Equals (Cookie.v_thunder);
 		}
 		
 		public bool CheckHorizontalAutoThunder ()
 		{
-			return type.Equals (Cookie.h_autoThunder) ? true : false;
+			return type.Equals (Cookie.h_autoThunder);
 		}
 		
 		public bool CheckVerticalAutoThunder ()
 		{
-			return type.Equals (Cookie.v_autoThunder) ? true : false;
+			return type.Equals (Cookie.v_autoThunder);
 		}
 		
 		public bool CheckThunder ()
