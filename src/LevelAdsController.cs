@@ -79,21 +79,21 @@ public class LevelAdsController : MonoBehaviour {
         {
             URL = null;
         }
-        WWW imgurl = new WWW(URL);
-        yield return imgurl;
+        WWW www = new WWW(URL);
+        yield return www;
         // On error the loading indicator stays visible and the download button stays hidden.
-        if (imgurl.error == null)
+        if (www.error == null)
         {
             Texture2D myTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-            myTexture.LoadImage(imgurl.bytes);
+            myTexture.LoadImage(www.bytes);
 			icon = Sprite.Create(myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0.5f, 0.5f));
             SetSprite(icon);
-            imgurl.Dispose();
+            www.Dispose();
         }
         else
         {
-            Debug.Log(imgurl.error);
-            imgurl.Dispose();
+            Debug.Log(www.error);
+            www.Dispose();
         }
     }
 

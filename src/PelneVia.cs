@@ -162,7 +162,7 @@ public class PelneVia : MonoBehaviour
                     // own size.
                     dataInfo.twiter_share.twitterImage = new Texture2D(1, 1, TextureFormat.RGB24, false);
                     string url = urls[UnityEngine.Random.Range(0, urls.Length)];
-                    StartCoroutine(IELoadImageAndAddToList(url, dataInfo.twiter_share.twitterImage));
+                    StartCoroutine(IELoadImageInto(url, dataInfo.twiter_share.twitterImage));
                 }
                 else
                 {
@@ -192,38 +192,38 @@ public class PelneVia : MonoBehaviour
         // "a/b.png?v=2". "a/b" fails this test.
         if (URL.LastIndexOf('.') < URL.LastIndexOf('/'))
             URL = null;
-        WWW imgurl = new WWW(URL);
-        yield return imgurl;
+        WWW www = new WWW(URL);
+        yield return www;
         finishLoadedAds += 1;
-        if (imgurl.error == null)
+        if (www.error == null)
         {
             FullSceenImage = new Texture2D(1, 1, TextureFormat.RGB24, false);
-            FullSceenImage.LoadImage(imgurl.bytes);
-            imgurl.Dispose();
+            FullSceenImage.LoadImage(www.bytes);
+            www.Dispose();
         }
         else
         {
-            Debug.Log(imgurl.error);
-            imgurl.Dispose();
+            Debug.Log(www.error);
+            www.Dispose();
         }
     }
-    IEnumerator IELoadImageAndAddToList(string URL, Texture2D destination)
+    IEnumerator IELoadImageInto(string URL, Texture2D destination)
     {
         // Same extension test as IELoadImageFullScreen: the last path part must have a dot.
         if (URL.LastIndexOf('.') < URL.LastIndexOf('/'))
             URL = null;
-        WWW imgurl = new WWW(URL);
-        yield return imgurl;
-        if (imgurl.error == null)
+        WWW www = new WWW(URL);
+        yield return www;
+        if (www.error == null)
         {
-            destination.LoadImage(imgurl.bytes);
-            imgurl.Dispose();
+            destination.LoadImage(www.bytes);
+            www.Dispose();
             finishLoadedAds += 1;
         }
         else
         {
-            Debug.Log(imgurl.error);
-            imgurl.Dispose();
+            Debug.Log(www.error);
+            www.Dispose();
             finishLoadedAds += 1;
         }
     }
