@@ -10,7 +10,7 @@ public class CameraMovement : MonoBehaviour {
 	/// <summary>
 	/// True while a map tile is pressed.
 	/// </summary>
-	public static bool setstate;
+	public static bool tilePressed;
 	public static bool movement;
 	/// <summary>
 	/// Zero-based index of the last level opened from the map.
@@ -39,7 +39,7 @@ public class CameraMovement : MonoBehaviour {
 		if (Input.GetMouseButtonDown (0)) {
 			pressPoint = MouseWorldPoint ();
 		}
-		if (setstate && Vector2.Distance (pressPoint, MouseWorldPoint ()) > dragDistance) {
+		if (tilePressed && Vector2.Distance (pressPoint, MouseWorldPoint ()) > dragDistance) {
 			movement = true;
 		}
 	}

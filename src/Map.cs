@@ -18,10 +18,10 @@ public class Map : MonoBehaviour {
     /// </summary>
     void OnMouseDown()
     {
-        CameraMovement.setstate = true;
+        CameraMovement.tilePressed = true;
         CameraMovement.movement = false;
         if (DataLoader.enableclick) { 
-            transform.GetChild(0).transform.localScale = new Vector3(0.8f, 0.75f, 1.0f);
+            transform.GetChild(0).localScale = new Vector3(0.8f, 0.75f, 1.0f);
         }
     }
     /// <summary>
@@ -29,10 +29,10 @@ public class Map : MonoBehaviour {
     /// map never starts a level.
     /// </summary>
     void OnMouseUp() {
-        CameraMovement.setstate = false;
+        CameraMovement.tilePressed = false;
         if (DataLoader.enableclick && !CameraMovement.movement) {
             SoundController.sound.Click();
-            transform.GetChild(0).transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
+            transform.GetChild(0).localScale = new Vector3(0.8f, 0.8f, 1.0f);
             // Keys are suffixed with the current game mode, so each mode keeps its own saved map
             // position and marker index.
             PlayerPrefs.DeleteKey(DataLoader.LAST_POSX + CameraMovement.GetGameMode());
