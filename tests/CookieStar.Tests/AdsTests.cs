@@ -16,9 +16,9 @@ using Xunit;
 /// </summary>
 public class AdsTests : IDisposable
 {
-	static readonly string ads = CopyOfAds();
+	static readonly string adsFolder = CopyOfAds();
 	static readonly string served = StartBackend();
-	static readonly string config = Path.Combine(ads, "get_android_ad.json");
+	static readonly string config = Path.Combine(adsFolder, "get_android_ad.json");
 
 	/// <summary>examples/ads copied to a temporary folder (removed when the tests end), so that a
 	/// test can change the ad config served.</summary>
@@ -41,7 +41,7 @@ public class AdsTests : IDisposable
 	static string StartBackend()
 	{
 		int port = FreePort();
-		new Thread(() => backend::Program.Main(new[] { ads, port.ToString() })) { IsBackground = true }.Start();
+		new Thread(() => backend::Program.Main(new[] { adsFolder, port.ToString() })) { IsBackground = true }.Start();
 		for (int i = 0; i < 100; i++)
 			try
 			{

@@ -22,8 +22,8 @@ public class BoardTests
 
 	static (int r, int c) Where(Cookie[,] b, Cookie k)
 	{
-		for (int r = 0; r < 8; r++)
-			for (int c = 0; c < 8; c++)
+		for (int r = 0; r < InitGamePlay.row; r++)
+			for (int c = 0; c < InitGamePlay.col; c++)
 				if (b[r, c] == k)
 					return (r, c);
 		return (-1, -1);
@@ -241,8 +241,8 @@ public class BoardTests
 		// first sweep can't start the run (3, 2) (3, 3) (3, 4); the second sweep must merge it there.
 		Play.StartLocal(3);
 		Play.Level("challengeBtn");
-		for (int r = 0; r < 8; r++)
-			for (int c = 0; c < 8; c++)
+		for (int r = 0; r < InitGamePlay.row; r++)
+			for (int c = 0; c < InitGamePlay.col; c++)
 				M[r, c].GetGameObject().tag = ((r + 2 * c) % 4 + 1).ToString();
 		foreach (var (r, c) in new[] { (2, 2), (3, 2), (4, 2), (3, 3), (3, 4) })
 			M[r, c].GetGameObject().tag = "5";

@@ -38,11 +38,11 @@ public class MapParserTests
 	public void RowsFillTheMap()
 	{
 		string rows = "";
-		for (int i = 0; i < 8; i++)
-			rows += "<Row" + i + ">" + string.Join(",", Enumerable.Range(0, 8).Select(j => i + "" + j)) + "</Row" + i + ">";
+		for (int i = 0; i < Level.row; i++)
+			rows += "<Row" + i + ">" + string.Join(",", Enumerable.Range(0, Level.col).Select(j => i + "" + j)) + "</Row" + i + ">";
 		Load(rows);
-		for (int i = 0; i < 8; i++)
-			for (int j = 0; j < 8; j++)
+		for (int i = 0; i < Level.row; i++)
+			for (int j = 0; j < Level.col; j++)
 				Assert.Equal(i + "" + j, InitGamePlay.levelConf.map[i, j]);
 	}
 
