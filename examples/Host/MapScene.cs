@@ -2,7 +2,6 @@
 // the level dialog, one map tile per level file of the current game mode, and the shop set with
 // the map's shop button.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class MapScene
 {

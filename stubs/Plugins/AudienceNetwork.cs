@@ -32,13 +32,13 @@ namespace AudienceNetwork
 		protected bool disposed;
 
 		/// <summary>Runs the load result a frame later: success while online and not failing, else the error.</summary>
-		protected void LoadLater(bool fail, Func<string> served, Action loaded, Action<string> failed)
+		protected void LoadLater(bool fail, Func<string> servedError, Action loaded, Action<string> failed)
 		{
 			Engine.Later(() => {
 				if (disposed || !registered)
 					return;
 				string error = Application.internetReachability == NetworkReachability.NotReachable ? "No internet connection"
-					: fail ? "No fill (test)" : served();
+					: fail ? "No fill (test)" : servedError();
 				if (error == null)
 					loaded?.Invoke();
 				else
