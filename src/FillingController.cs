@@ -315,23 +315,23 @@ public class FillingController : MonoBehaviour {
 		ItemEventHandler.filling = true;
 		// The bottom row cannot fall, so rows start one above it.
 		for(int i = InitGamePlay.row - 2; i >= 0; i--) {
-			int index = InitGamePlay.col + 2;
+			int lastMovedCol = InitGamePlay.col + 2;
 			bool disableZiczac = false;
 			for(int j = InitGamePlay.col - 1; j >= 0; j--) {
 				if(!ItemEventHandler.itemMatrix[i, j].GetSelected() && 
 					ItemEventHandler.itemMatrix[i, j].GetCanDrop()) {
 					disableZiczac = false;
-					// Scanning right to left, index is the column of the last piece moved in this
-					// row. A piece one or two columns to its left may only drop straight, since
+					// Scanning right to left, lastMovedCol is the column of the last piece moved in
+					// this row. A piece one or two columns to its left may only drop straight, since
 					// its diagonal target could be the cell that piece slid into. The starting
 					// value col + 2 never triggers this.
-					if(index <= j + 2) {
+					if(lastMovedCol <= j + 2) {
 						disableZiczac = true;
 					}
 					List<Vector3> ziczacLine = new List<Vector3>();
 					ziczacLine = GetZiczacItemsList(ItemEventHandler.itemMatrix, InitGamePlay.row, InitGamePlay.col, i, j, ziczacLine, disableZiczac);
 					if(ziczacLine.Count >= 1) {
-						index = j;
+						lastMovedCol = j;
 						Vector3 currentPos = ItemEventHandler.itemMatrix[i, j].GetLocalPostion();
 						// The last waypoint is the destination: its row is row - 1 - y and its
 						// column is x.
