@@ -147,11 +147,11 @@ public class PuzzleHandler : MonoBehaviour {
     {
         if (0 <= indexType && indexType < targetPrefabs.Length)
         {
-            GameObject type = (GameObject)Instantiate(targetPrefabs[indexType],
+            GameObject targetObj = (GameObject)Instantiate(targetPrefabs[indexType],
                 InitGamePlay.eVector,
                  Quaternion.identity);
 
-            type.transform.SetParent(targetBg.transform);
+            targetObj.transform.SetParent(targetBg.transform);
 
             // The first two targets sit side by side at x -30 and x 30, raised by 20 when there
             // are three or more. Every later target is placed at (0, -20).
@@ -162,27 +162,27 @@ public class PuzzleHandler : MonoBehaviour {
                 {
                     offSetY = 20;
                 }
-                type.transform.localPosition = new Vector3(-30 + indexTarget * 60,
+                targetObj.transform.localPosition = new Vector3(-30 + indexTarget * 60,
                     offSetY,
                     0);
             }
             else
             {
-                type.transform.localPosition = new Vector3(0,
+                targetObj.transform.localPosition = new Vector3(0,
                     -20,
                     0);
             }
-			type.transform.localScale = 0.7f * InitGamePlay.iVector;
+			targetObj.transform.localScale = 0.7f * InitGamePlay.iVector;
 
-            if (type != null)
+            if (targetObj != null)
             {
-                GameObject type_remain = Common.GetChildGameObjectByName(type, targetRemainName);
-                GameObject collect_obj = Common.GetChildGameObjectByName(type, collectName);
+                GameObject type_remain = Common.GetChildGameObjectByName(targetObj, targetRemainName);
+                GameObject collect_obj = Common.GetChildGameObjectByName(targetObj, collectName);
                 if (type_remain != null && collect_obj != null)
                 {
                     Text typeNumberRemain = type_remain.GetComponent<Text>();
                     typeNumberRemain.text = InitGamePlay.levelConf.collectTarget[indexTarget].ToString();
-                    // Add throws on a repeated type name. InitCollectType catches it, and no
+                    // Add throws on a repeated targetObj name. InitCollectType catches it, and no
                     // further types are created.
                     collectTarget.Add(typeName, InitGamePlay.levelConf.collectTarget[indexTarget]);
                     collectTargetText.Add(typeName, typeNumberRemain);
