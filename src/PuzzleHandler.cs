@@ -182,7 +182,7 @@ public class PuzzleHandler : MonoBehaviour {
                 {
                     Text typeNumberRemain = type_remain.GetComponent<Text>();
                     typeNumberRemain.text = InitGamePlay.levelConf.collectTarget[indexTarget].ToString();
-                    // Add throws on a repeated targetObj name. InitCollectType catches it, and no
+                    // Add throws on a repeated type name. InitCollectType catches it, and no
                     // further types are created.
                     collectTarget.Add(typeName, InitGamePlay.levelConf.collectTarget[indexTarget]);
                     collectTargetText.Add(typeName, typeNumberRemain);
